@@ -1,0 +1,40 @@
+using System;
+
+namespace SetupLibrary
+{
+    class Converter
+    {
+        internal static bool ToBoolean(object value, bool _default)
+        {
+            try
+            {
+                return Convert.ToBoolean(value);
+            }
+            catch { }
+
+            return _default;
+        }
+
+        internal static string ToString(object value, string _default)
+        {
+            try
+            {
+                return Convert.ToString(value);
+            }
+            catch { }
+
+            return _default;
+        }
+
+        internal static int ToInt32(object value, int _default)
+        {
+            try
+            {
+                return Convert.ToInt32(value);
+            }
+            catch { }
+
+            return _default;
+        }
+    }
+}
