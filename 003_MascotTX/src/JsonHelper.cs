@@ -654,7 +654,7 @@ namespace Mascot_TX
     /// Each type is a separate bit so several can be combined in one mask. ALL_LOG is -1, with
     /// every bit set, so it matches any type.
     /// </summary>
-    internal class LogType
+    internal partial class LogType
     {
         public const int ERROR_LOG = 0x01;
         public const int WARNING_LOG = 0x02;

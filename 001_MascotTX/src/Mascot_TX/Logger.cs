@@ -2,7 +2,7 @@ using System.IO;
 
 namespace Mascot_TX
 {
-    internal class LogType
+    internal partial class LogType
     {
         public const int ERROR_LOG = 0x01;
         public const int WARNING_LOG = 0x02;
