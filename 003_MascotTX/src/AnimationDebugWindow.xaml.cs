@@ -356,7 +356,7 @@ namespace Mascot_TX
                     {
                         Animation_CombinedData itemGroup = new Animation_CombinedData(new EventParameter
                         {
-                            AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, (AnimationTag_Action)value, 0)
+                            AnimationGroupParameter = new AnimationGroup(AnimationLayer.Background, (AnimationTag_Background)value)
                         });
                         itemGroup = MainWindowViewModelHelper.AnimationLibraryHandler.GetAnimation_Combined(itemGroup);
 

@@ -276,9 +276,9 @@ namespace Mascot_TX
 
 
         /// <summary>
-        /// Returns the highest-level entry that has not expired. An entry with TimeOut 0 never
-        /// expires. Returns null when the queue is empty, everything has expired, or an error
-        /// occurs.
+        /// Returns the highest-level entry that has not expired. An entry with TimeOut 0 or less
+        /// (the default -1) never expires. Returns null when the queue is empty, everything has
+        /// expired, or an error occurs.
         /// </summary>
         public Animation_CombinedData GetNextAnimationFromQueue(AnimationLayer LayerKey)
         {
@@ -294,7 +294,7 @@ namespace Mascot_TX
                     {
                         foreach (var animation in AnimationQueue[LayerKeyString])
                         {
-                            if (animation.Event_Parameter.TimeOut == 0 || (animation.Event_Parameter.ExpireTime > DateTime.Now))
+                            if (animation.Event_Parameter.TimeOut <= 0 || (animation.Event_Parameter.ExpireTime > DateTime.Now))
                             {
                                 // The clone is what gets filled with frames by
                                 // GetAnimation_Combined, so the queued entry is left unchanged.

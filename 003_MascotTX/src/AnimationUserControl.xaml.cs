@@ -118,7 +118,7 @@ namespace Mascot_TX
                 if(_AnimationUserControl.isAutoStart == true)
                 {
                     // 如果 : 有啟用自動播放模式
-                    if (_AnimationUserControl.AnimationTag != AnimationTag_Action.None)
+                    if (_AnimationUserControl.AnimationTag != AnimationTag_Action.none)
                     {
                         // 如果是未知動畫，則略過更新
                         _AnimationUserControl.UpdateAnimation(_AnimationUserControl.AnimationTag);
@@ -417,7 +417,7 @@ namespace Mascot_TX
             {
                 if (this.isAutoStart == true)
                 {
-                    if (this.AnimationTag != AnimationTag_Action.None)
+                    if (this.AnimationTag != AnimationTag_Action.none)
                     {
                         // 如果 : 自動更新Animation_CombinedData相關的AnimationTag
                         this.UpdateAnimation(this.AnimationTag);
