@@ -920,6 +920,7 @@ namespace Mascot_TX
             catch (Exception ex)
             {
                 Logger.log_error("Error : " + ex.ToString(), 0, MethodInfo.GetCurrentMethod());
+                LoadLanguageFile("en");
             }
         }
 

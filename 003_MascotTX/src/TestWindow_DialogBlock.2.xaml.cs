@@ -8,10 +8,6 @@ namespace Mascot_TX {
     /// TestWindow_DialogBlock.xaml 的互動邏輯
     /// </summary>
     public partial class TestWindow_DialogBlock : Window {
-        public TestWindow_DialogBlock() {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// DragMove throws when the left button is not down, e.g. on a right click, so the
         /// exception is logged instead of escaping the handler.
@@ -28,7 +24,7 @@ namespace Mascot_TX {
         /// OK and Cancel share this handler and are told apart by name, so these strings must match
         /// the x:Name values in the XAML.
         /// </summary>
-        private void Button_Click(object sender, RoutedEventArgs e) {
+        private void Button_Click_Message(object sender, RoutedEventArgs e) {
             try {
                 if (sender is Button btn) {
                     if (btn.Name.Equals("Button_OK")) {
@@ -54,7 +50,7 @@ namespace Mascot_TX {
                         };
 
                         MainWindow.tempWindow.Activate();
-                        MainWindow.tempMainWindow.UpdateAnimationImmediately(contentItem);
+                        MainWindowViewModel.MainWindowViewModelHelper.AnimationHandler_Character.UpdateAnimationImmediately(contentItem, false);
                         // The window closes only after the item has been handed to the main
                         // window.
                         this.Close();
