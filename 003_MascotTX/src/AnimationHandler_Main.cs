@@ -1,9 +1,5 @@
-using AlarmClock_Chime;
 using FanSpeed;
-using FanSpeed.Properties;
-using BeldetiaBase;
 using PowerNotifyLibrary;
-using PPLauncher;
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
-using static PPLauncher.WindowsAPIHelper;
 
 namespace Mascot_TX
 {

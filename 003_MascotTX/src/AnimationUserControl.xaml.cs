@@ -449,7 +449,7 @@ namespace Mascot_TX
                 {
                     this.PlayAnimationFrameTimer.Stop();
                     this.PlayAnimationFrameTimer.Tick -= new EventHandler(UpdateAnimationFrame);
-                    DeposeHelper.UnregisterEventHandler(this.AnimationEndEventHandler);
+                    DeposeHelper.UnregisterEventHandler(ref this.AnimationEndEventHandler);
                     this.PlayAnimationFrameTimer = null;
 
                     this.AnimationData = null;

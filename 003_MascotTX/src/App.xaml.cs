@@ -1,7 +1,5 @@
 namespace Mascot_TX
 {
-    using AlarmClock_Chime;
-    using BRIVERIA.IAsuCoreWinVer1607;
     using System;
     using System.Diagnostics;
     using System.IO;
@@ -9,6 +7,7 @@ namespace Mascot_TX
     using System.Reflection;
     using System.Windows;
     using System.Windows.Input;
+    using SetupLibrary;
 
     /// <summary>
     /// App.xaml 的互動邏輯

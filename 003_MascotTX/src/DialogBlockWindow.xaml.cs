@@ -11,8 +11,6 @@ namespace Mascot_TX
     using System.Windows.Input;
     using System.Windows.Media;
 
-    using Mascot_TX.DBClass.ConfigData;
-    using Mascot_TX.DBClass;
 
     public partial class DialogBlockWindow : Window, INotifyPropertyChanged
     {

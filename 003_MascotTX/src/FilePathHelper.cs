@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.IO;
 using System.Linq;
-using static Mascot_Resource.Mascot;
 
 namespace Mascot_TX
 {

@@ -84,7 +84,7 @@ namespace Mascot_TX
             try
             {
                 WinApiHelper.FreeLibrary(DllHandle);
-                DllHandle = IntPtr.Zero;
+                this.DllHandle = IntPtr.Zero;
                 return true;
             }
             catch (Exception ex)

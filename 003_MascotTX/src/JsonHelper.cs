@@ -10,8 +10,8 @@ using System.Security.Cryptography;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Reflection;
-using AlarmClock_Chime;
 using System.Xaml;
+using SetupLibrary;
 
 namespace Mascot_TX
 {

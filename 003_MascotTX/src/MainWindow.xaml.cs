@@ -1523,7 +1523,7 @@ namespace Mascot_TX
         {
             try
             {
-                Logger.WriteLog((int)Logger.LogLevel.Info, "Available Update Packages: [{0}]", string.Join(", ", packages.ToArray()));
+                Logger.WriteLog((int)Logger.LogLevel.Info, "Available Update Packages: [{0}]", string.Join(", ", packages));
 
                 // An empty package list means up to date, and the message box is shown through the
                 // dispatcher.

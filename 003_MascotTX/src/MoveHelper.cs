@@ -547,7 +547,7 @@ namespace Mascot_TX
                 moveParameters = new MoveParameters(animation);
                 //設定角色目標點座標
                 moveParameters = GetTarget(moveParameters);
-                if (Common.RegistryHelper.isDebugMode)
+                if (RegistryHelper.isDebugMode)
                 {
                     Logger.WriteLog(LogLevel.Debug, "Direction:{0}, Distance_X:{1}, Distance_Y:{2}, TargetPoint X:{3}, TargetPoint Y:{4}",
                     moveParameters.MoveDirection.ToString(),

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows.Ink;
 using System.Net.Configuration;
 using System.Windows.Forms;
-using Windows.Media.Protection.PlayReady;
 using MessageBox = System.Windows.MessageBox;
 using Microsoft.Win32;
 

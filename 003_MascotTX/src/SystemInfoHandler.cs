@@ -188,7 +188,7 @@ namespace Mascot_TX
             bool result = true;
             try
             {
-                if (infoType == SystemInfoHelper.SystemInfoType.NULL)
+                if (infoType == SystemInfoHelper.SystemInfoType.None)
                 {
                     Logger.WriteLog(Logger.LogLevel.ERROR, "Wrong SystemInfoType : {0}", infoType.ToString());
                     return false;

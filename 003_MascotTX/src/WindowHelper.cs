@@ -442,7 +442,7 @@ namespace Mascot_TX
         /// <param name="offset_X">移动的像素</param>
         /// <param name="offset_Y">移动的像素</param>
         /// <param name="collisionValue">碰撞的阈值</param>
-        public static NewWindowPostion CalculateNewPosition(double offset_X, double offset_Y, System.Windows.Size collisionValue, Window currentWindow, MainWindowViewModel.ScreenInfo currnetScreen, MoveParameters moveParameters)
+        public static NewWindowPostion CalculateNewPosition(double offset_X, double offset_Y, System.Windows.Size collisionValue, Window currentWindow, MainWindowViewModel.ScreenInfo currnetScreen, MoveParameters moveParameters = null)
         {
             // If anything throws, X and Y of the result stay 0 and both sides stay Inside.
             var newWindowPostion = new NewWindowPostion();
