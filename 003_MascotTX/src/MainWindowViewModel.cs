@@ -399,11 +399,14 @@ namespace Mascot_TX
         {
             try
             {
-                if (appConfig.isTopMost)
+                // Read first: the Topmost menu item, bound to isTopmost, writes appConfig.isTopMost
+                // back when the flip below unchecks it.
+                bool isTopMost = appConfig.isTopMost;
+                if (isTopMost)
                 {
                     isTopmost = false;
                 }
-                isTopmost = appConfig.isTopMost;
+                isTopmost = isTopMost;
             }
             catch (Exception ex)
             {
