@@ -9,6 +9,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Threading;
 
 namespace Mascot_TX
 {
@@ -86,6 +87,10 @@ namespace Mascot_TX
         /// Null when the fan speed cannot be read (FanSpeedNotify.Init failed).
         /// </summary>
         public FanSpeedNotify fanSpeedNotify;
+        /// <summary>
+        /// Ticks at each full hour for the OClock animation.
+        /// </summary>
+        private DispatcherTimer oClockTimer;
         /// <summary>
         /// Created by MainWindow (possibly on a pool thread), so it may still be null.
         /// </summary>
@@ -318,6 +323,9 @@ namespace Mascot_TX
                 randomAnimationHelper.ChangeAnimationTypeChanged += RandomAnimationHelper_ChangeAnimationTypeChanged;
                 randomAnimationHelper.Start();
                 alarmNotify.AlarmTimeReached += AlarmNotify_AlarmTimeReached;
+                oClockTimer = new DispatcherTimer(DispatcherPriority.Background) { Interval = TimeToFullHour(DateTime.Now) };
+                oClockTimer.Tick += OClockTimer_Tick;
+                oClockTimer.Start();
 
                 // The notifier is kept only when the fan can be read; otherwise its log is closed.
                 FanSpeedNotify fanSpeed = new FanSpeedNotify();
@@ -353,6 +361,7 @@ namespace Mascot_TX
                 moveHelper.StopMove();
                 secretKeyHelper.mySecretTimer.Stop();
                 alarmNotify.Stop();
+                oClockTimer?.Stop();
                 if (fanSpeedNotify != null)
                 {
                     fanSpeedNotify.FanSpeedChanged -= FanSpeedNotify_FanSpeedChanged;
@@ -1176,6 +1185,32 @@ namespace Mascot_TX
                     isSimpleModeBeforeDisplayOff = null;
                 }
             });
+        }
+
+        /// <summary>
+        /// Full hour: plays OClock with that hour. A minute is added, so a tick just before the
+        /// full hour counts as that hour; the next tick is at the following full hour.
+        /// </summary>
+        private void OClockTimer_Tick(object sender, EventArgs e)
+        {
+            try
+            {
+                DateTime now = DateTime.Now.AddMinutes(1);
+                oClockTimer.Interval = TimeToFullHour(now);
+                PlayEventAnimation(new DialogContentItem(Parameter.EventAnimation_OClock) { Time = now.Hour });
+            }
+            catch (Exception ex)
+            {
+                Logger.log_error("Error : " + ex.ToString(), 0, MethodBase.GetCurrentMethod());
+            }
+        }
+
+        /// <summary>
+        /// Time from now to the first full hour after the given time.
+        /// </summary>
+        private static TimeSpan TimeToFullHour(DateTime time)
+        {
+            return time.Date.AddHours(time.Hour + 1) - DateTime.Now;
         }
 
         /// <summary>

@@ -80,6 +80,12 @@ namespace Mascot_TX
         public static readonly DialogContentItem EventAnimation_Play_Dialog_3 = TryGetDialogContentItem("String_DialogBlock_Play_3", EventAnimation_Play, 3, 41);
 
         /// <summary>
+        /// The hourly chime. MainWindowViewModel plays it as a dialog item whose Time is the hour
+        /// (0-23), which picks the picture of the "Time" layer.
+        /// </summary>
+        public static readonly EventParameter EventAnimation_OClock = new EventParameter() { AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.OClock, 0), Level = AppInfo.AnimationLevel_2, TimeOut = 10 * 1000, ExpireTime = DateTime.Now.AddSeconds(10) };
+
+        /// <summary>
         /// This repeats 3 to 5 times and carries no text. The Ramen dialogs are built from
         /// EventAnimation_Ramen_1, which plays once.
         /// </summary>
