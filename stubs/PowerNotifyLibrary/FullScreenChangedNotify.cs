@@ -60,7 +60,7 @@ namespace PowerNotifyLibrary
             {
                 FullScreenChangedNotifyEventHandler?.Invoke(this, new FullScreenChangedEventArgs
                 {
-                    hMonitor = MonitorFromWindow(hwnd, MONITOR_DEFAULTTONEAREST),
+                    hMonitor = MonitorFromWindow(GetForegroundWindow(), MONITOR_DEFAULTTONEAREST),
                     isFullScreen = lParam != IntPtr.Zero
                 });
             }
@@ -103,10 +103,14 @@ namespace PowerNotifyLibrary
 
         [DllImport("user32.dll")]
         private static extern IntPtr MonitorFromWindow(IntPtr hwnd, int dwFlags);
+
+        [DllImport("user32.dll")]
+        private static extern IntPtr GetForegroundWindow();
     }
 
     /// <summary>
-    /// The monitor of the watched window and whether a full-screen app is now open.
+    /// The monitor of the full-screen app (the foreground window) and whether a full-screen app is
+    /// now open.
     /// </summary>
     public class FullScreenChangedEventArgs : EventArgs
     {
