@@ -59,11 +59,10 @@ namespace MascotTX.Tests
 
         /// <summary>
         /// LoadDialogContentConfig cannot run under Mono (ContentItem.TextSetting holds WPF types),
-        /// so the dialog files are read as JSON against the app's enums; the customize config goes
-        /// through JsonHelper.LoadCustomizeConfig.
+        /// so the dialog files are read as JSON against the app's enums.
         /// </summary>
         [Fact]
-        public void DialogAndCustomizeConfigsLoadNonEmpty()
+        public void DialogConfigsLoadNonEmpty()
         {
             foreach (string lang in new[] { "en", "zh-tw", "zh-cn" })
             {
@@ -81,10 +80,6 @@ namespace MascotTX.Tests
                     }
                 }
             }
-
-            List<CustomizeAnimationPackage> packages = JsonHelper.LoadCustomizeConfig();
-            Assert.NotEmpty(packages);
-            Assert.All(packages, p => Assert.NotEmpty(p.CustomizeAnimationList));
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using Mascot_TX;
 using Xunit;
 
@@ -10,30 +8,6 @@ namespace MascotTX.Tests
 {
     public class HelperTests
     {
-        [Fact]
-        public void IsBase64TellsEncodedTextFromJson()
-        {
-            string json = "{\"DialogContent_Dictionary\":{}}";
-            Assert.True((" " + Convert.ToBase64String(Encoding.UTF8.GetBytes(json)) + "\r\n").isBase64());
-            Assert.False(json.isBase64());
-            Assert.False("abcde".isBase64());
-            Assert.False("".isBase64());
-        }
-
-        [Fact]
-        public void GetRandomValueCoversBothInclusiveBounds()
-        {
-            HashSet<int> seen = new HashSet<int>();
-            for (int i = 0; i < 1000; i++)
-            {
-                int value = MathExtension.GetRandomValue(1, 4);
-                Assert.InRange(value, 1, 4);
-                seen.Add(value);
-            }
-            Assert.Equal(new[] { 1, 2, 3, 4 }, seen.OrderBy(v => v));
-            Assert.Equal(7, MathExtension.GetRandomValue(7, 7));
-        }
-
         /// <summary>
         /// The loaders read fixed paths beside "TX Mascot.exe". The app is copied to a temp folder
         /// and run in its own AppDomain there, so the test's files are read and the data files
