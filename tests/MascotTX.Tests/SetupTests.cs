@@ -90,6 +90,9 @@ namespace MascotTX.Tests
         [Fact]
         public void InstallCreatesShortcutToInstalledApp()
         {
+            // Without InstalledDir the shortcut points into the default program folder.
+            Run(SetupExe, "job=install", "shortcut=TX Mascot");
+            Assert.Contains("TargetPath=%ProgramW6432%/BRIVERIA/TX Mascot\\/TX Mascot.exe\r\n", File.ReadAllText(Path.Combine(dir, "TX Mascot.lnk")));
             SetReg(AppKey, "InstalledDir", App);
             Assert.Contains("Create Shortcut Success", Run(SetupExe, "job=install", "shortcut=TX Mascot"));
             string lnk = File.ReadAllText(Path.Combine(dir, "TX Mascot.lnk"));
@@ -173,6 +176,13 @@ namespace MascotTX.Tests
             Assert.True(File.Exists(Path.Combine(dir, "pkg", "Update.exe")));
             Assert.Contains("Manual Update Result: False", log);
             Assert.Single(Regex.Matches(log, "Setup Start")); // the package exe never started
+        }
+
+        [Fact]
+        public void ConverterReturnsDefaultForNull()
+        {
+            Assert.True(SetupLibrary.Converter.ToBoolean(null, true));
+            Assert.Equal(7, SetupLibrary.Converter.ToInt32(null, 7));
         }
 
         [Fact]

@@ -8,7 +8,7 @@ namespace SetupLibrary
         {
             try
             {
-                return Convert.ToBoolean(value);
+                return value == null ? _default : Convert.ToBoolean(value);
             }
             catch { }
 
@@ -19,7 +19,7 @@ namespace SetupLibrary
         {
             try
             {
-                return Convert.ToString(value);
+                return value == null ? _default : Convert.ToString(value);
             }
             catch { }
 
@@ -30,7 +30,7 @@ namespace SetupLibrary
         {
             try
             {
-                return Convert.ToInt32(value);
+                return value == null ? _default : Convert.ToInt32(value);
             }
             catch { }
 
