@@ -154,7 +154,7 @@ namespace Mascot_TX
         /// <summary>
         /// The CN json
         /// </summary>
-        internal static readonly string CN_Json = "Json.NET";
+        internal static readonly string CN_Json = "Json.NET (.NET Foundation)";
 
         #endregion
 

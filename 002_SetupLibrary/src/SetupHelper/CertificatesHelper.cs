@@ -22,14 +22,14 @@ namespace SetupHelper
 
                 System.Security.Cryptography.X509Certificates.X509Certificate2 x509 = new System.Security.Cryptography.X509Certificates.X509Certificate2(filePath);
 
-                if (certVerify(x509, filePath))
+                if (certVerify(x509, filePath) && SetupLibrary.CertificatesHelper.AuthenticodeVerify(filePath))
                 {
                     string certCN = x509.GetNameInfo(System.Security.Cryptography.X509Certificates.X509NameType.SimpleName, false);
 
                     if (legalCN.GetType() == typeof(string))
                     {
                         string checkCN = (string)legalCN;
-                        if (!certCN.ToLower().Contains(checkCN.ToLower()))
+                        if (!string.Equals(certCN, checkCN, StringComparison.OrdinalIgnoreCase))
                         {
                             SetupLibrary.Logger.WriteLine(SetupLibrary.Logger.Loglevel.ERROR, "Error : Check CN fail. certCN : {0}, legalCN : {1}", certCN, checkCN);
                             return false;
@@ -41,7 +41,7 @@ namespace SetupHelper
                         bool checkAnyCN = false;
                         foreach (var v in checkCNs)
                         {
-                            if (certCN.ToLower().Contains(v.ToLower()))
+                            if (string.Equals(certCN, v, StringComparison.OrdinalIgnoreCase))
                             {
                                 checkAnyCN = true;
                             }

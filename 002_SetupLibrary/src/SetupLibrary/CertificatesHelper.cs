@@ -55,7 +55,7 @@ namespace SetupLibrary
                     if (legalCN.GetType() == typeof(string))
                     {
                         string cn = (string)legalCN;
-                        if (!certCN.ToLower().Contains(cn.ToLower()))
+                        if (!string.Equals(certCN, cn, StringComparison.OrdinalIgnoreCase))
                         {
                             Logger.WriteLine(Logger.Loglevel.ERROR, "Error : Check CN fail. certCN : {0}, legalCN : {1}", certCN, cn);
                             return false;
@@ -67,7 +67,7 @@ namespace SetupLibrary
                         bool isChecked = false;
                         foreach (string cn in cnList)
                         {
-                            if (certCN.ToLower().Contains(cn.ToLower()))
+                            if (string.Equals(certCN, cn, StringComparison.OrdinalIgnoreCase))
                             {
                                 isChecked = true;
                             }
@@ -110,7 +110,7 @@ namespace SetupLibrary
         }
 
         // Checks the Authenticode signature of the file, including its content hash.
-        private static bool AuthenticodeVerify(string filePath)
+        internal static bool AuthenticodeVerify(string filePath)
         {
             // Offsets follow the native struct layout, which depends on pointer size. On 64-bit,
             // WINTRUST_DATA is 9*8+16=88 bytes and the choice field sits at 3*8+8=32.
