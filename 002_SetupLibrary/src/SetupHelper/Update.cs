@@ -119,7 +119,7 @@ namespace SetupHelper
                         Logger.WriteLine(Logger.Loglevel.INFO, "Find INI File Fail");
 
                     // Get first executable
-                    foreach (string s in Directory.GetFiles(decompressFolder))
+                    foreach (string s in Directory.GetFiles(decompressFolder, "*", SearchOption.AllDirectories))
                     {
                         if (Path.GetExtension(s).Equals(".exe"))
                         {
