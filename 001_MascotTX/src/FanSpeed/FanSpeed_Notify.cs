@@ -178,6 +178,7 @@ namespace FanSpeed
         {
             try
             {
+                Timer?.Stop();
                 UninitializeATKACPIDevice_Dll();
             }
             catch (Exception ex)
