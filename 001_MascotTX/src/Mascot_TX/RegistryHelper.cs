@@ -82,10 +82,11 @@ namespace Mascot_TX
             {
                 // This always opens the 64-bit registry view, so a 32-bit process does not get
                 // redirected to WOW6432Node.
-                RegistryKey rk = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64);
+                using (RegistryKey rk = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64))
                 // Returns null when the subkey or the value is missing, and also when an exception
                 // is caught and logged.
-                return rk.OpenSubKey(path, false)?.GetValue(key);
+                using (RegistryKey subKey = rk.OpenSubKey(path, false))
+                    return subKey?.GetValue(key);
             }
             catch (Exception ex)
             {
@@ -102,17 +103,20 @@ namespace Mascot_TX
         {
             try
             {
-                RegistryKey rk = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64);
+                using (RegistryKey rk = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64))
                 // The key is opened writable. If it is absent, CreateSubKey below builds the full
                 // path before the value is written as REG_SZ.
-                RegistryKey key = rk.OpenSubKey(path, true);
-                if (key == null)
+                using (RegistryKey key = rk.OpenSubKey(path, true))
                 {
-                    rk.CreateSubKey(path).SetValue(name, value, RegistryValueKind.String);
-                }
-                else
-                {
-                    key.SetValue(name, value, RegistryValueKind.String);
+                    if (key == null)
+                    {
+                        using (RegistryKey newKey = rk.CreateSubKey(path))
+                            newKey.SetValue(name, value, RegistryValueKind.String);
+                    }
+                    else
+                    {
+                        key.SetValue(name, value, RegistryValueKind.String);
+                    }
                 }
             }
             catch (Exception e)
@@ -188,6 +192,7 @@ namespace Mascot_TX
 
         public static bool SetWindowsStartUp(bool isStartUp)
         {
+            bool isSet = true;
             try
             {
                 var ryk = Assembly.GetExecutingAssembly().GetName().Name;
@@ -204,19 +209,19 @@ namespace Mascot_TX
                     // startup argument, which is exactly the form compared against above.
                     var ustr = $"\\\"{vlu}\\\" {AppInfo.Command_startup}";
                     var reg = @"HKLM\SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
-                    Set_Admin($"add \"{reg}\" /t REG_SZ /reg:64 /f /v \"{ryk}\" /d \"{ustr}\"");
+                    isSet = Set_Admin($"add \"{reg}\" /t REG_SZ /reg:64 /f /v \"{ryk}\" /d \"{ustr}\"");
                 }
                 var vrd = "startup";
                 // This runs even when elevation was declined. Set writes to HKCU, so it needs no
                 // admin rights.
-                Set(AppInfo.ProgramRegSubKey, RegistryHive.CurrentUser, vrd, isStartUp ? "On" : "Off");
+                isSet &= Set(AppInfo.ProgramRegSubKey, RegistryHive.CurrentUser, vrd, isStartUp ? "On" : "Off");
             }
             catch (Exception ex)
             {
                 Logger.log_error("Error : " + ex.ToString(), 0, MethodBase.GetCurrentMethod());
                 return false;
             }
-            return true;
+            return isSet;
         }
 
         public static void MonitorLogLevel()
