@@ -70,8 +70,8 @@ namespace Mascot_TX
             {
                 using (RegistryKey reg_base = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64))
                 {
-                    RegistryKey reg_Get = reg_base.OpenSubKey(path, false);
-                    return reg_Get.GetValue(key);
+                    using (RegistryKey reg_Get = reg_base.OpenSubKey(path, false))
+                        return reg_Get.GetValue(key);
                 }
             }
             catch(Exception ex)
@@ -91,17 +91,19 @@ namespace Mascot_TX
             {
                 using (RegistryKey reg_base = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64))
                 {
-                    RegistryKey reg_subKey = reg_base.OpenSubKey(path, true);
-                    if (reg_subKey == null)
+                    using (RegistryKey reg_subKey = reg_base.OpenSubKey(path, true))
                     {
-                        using (RegistryKey reg_Subkey = reg_base.CreateSubKey(path))
+                        if (reg_subKey == null)
                         {
-                            reg_Subkey.SetValue(name, value, RegistryValueKind.String);
+                            using (RegistryKey reg_Subkey = reg_base.CreateSubKey(path))
+                            {
+                                reg_Subkey.SetValue(name, value, RegistryValueKind.String);
+                            }
                         }
-                    }
-                    else
-                    {
-                        reg_subKey.SetValue(name, value, RegistryValueKind.String);
+                        else
+                        {
+                            reg_subKey.SetValue(name, value, RegistryValueKind.String);
+                        }
                     }
                 }
             }
@@ -178,6 +180,7 @@ namespace Mascot_TX
         }
         public static bool SetWindowsStartUp(bool isStartUp)
         {
+            bool isSet = true;
             try
             {
                 string registryValueName = Assembly.GetExecutingAssembly().GetName().Name;
@@ -193,20 +196,20 @@ namespace Mascot_TX
                     // add autostart
                     string registryValue_Admin = string.Format("\\\"{0}\\\" {1}", programPath, AppInfo.Command_startup);
                     string registryPath_Admin = "HKLM\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run";
-                    Set_Admin(string.Format("add \"{0}\" /t REG_SZ /reg:64 /f /v \"{1}\" /d \"{2}\"",
+                    isSet = Set_Admin(string.Format("add \"{0}\" /t REG_SZ /reg:64 /f /v \"{1}\" /d \"{2}\"",
                         registryPath_Admin, registryValueName, registryValue_Admin));
                 }
 
                 // startup => On or Off
                 string startup = "startup";
-                Set(AppInfo.ProgramRegSubKey, RegistryHive.CurrentUser, startup, isStartUp ? "On" : "Off");
+                isSet &= Set(AppInfo.ProgramRegSubKey, RegistryHive.CurrentUser, startup, isStartUp ? "On" : "Off");
             }
             catch (Exception ex)
             {
                 Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
                 return false;
             }
-            return true;
+            return isSet;
         }
 
         /// <summary>
@@ -299,8 +302,8 @@ namespace Mascot_TX
             {
                 using (RegistryKey reg_base = RegistryKey.OpenBaseKey(registryHive, RegistryView.Registry64))
                 {
-                    RegistryKey reg_Names = reg_base.OpenSubKey(path);
-                    return reg_Names.GetSubKeyNames();
+                    using (RegistryKey reg_Names = reg_base.OpenSubKey(path))
+                        return reg_Names.GetSubKeyNames();
                 }
             }
             catch (Exception ex)
@@ -321,9 +324,10 @@ namespace Mascot_TX
             {
                 using (RegistryKey reg_base32 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32))
                 using (RegistryKey reg_base64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                using (RegistryKey reg_RLS = reg_base32.OpenSubKey(AppInfo.RLS_RegPath, false))
+                using (RegistryKey reg_RLS_Info = reg_base64.OpenSubKey(AppInfo.RLS_Info_RegPath, false))
                 {
-                    if (reg_base32.OpenSubKey(AppInfo.RLS_RegPath, false) != null
-                        && reg_base64.OpenSubKey(AppInfo.RLS_Info_RegPath, false) != null)
+                    if (reg_RLS != null && reg_RLS_Info != null)
                     {
                         result = true;
                     }
