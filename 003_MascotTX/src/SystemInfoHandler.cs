@@ -112,9 +112,11 @@ namespace Mascot_TX
                 // Holds the CPU figure already sampled for a CPU window, so the notification
                 // reuses it instead of sampling twice.
                 object notifyValue = null;  //通知事件傳遞給其他功能用
-                foreach (SystemStatusWindow subWindow in systemWindowList)
+                // A copy, as the UI thread may add a window meanwhile; IsVisible is read on the
+                // window's own thread, since the tick runs on a pool thread.
+                foreach (SystemStatusWindow subWindow in systemWindowList.ToArray())
                 {
-                    if (subWindow.IsVisible)
+                    if (subWindow.Dispatcher.Invoke(() => subWindow.IsVisible))
                     {
                         openWindowCount++;
 
