@@ -69,6 +69,18 @@ namespace Mascot_TX
                     cpuCounterIdle.Dispose();
                 if (cpuCounterInfo != null)
                     cpuCounterInfo.Dispose();
+                foreach (DiskCounter item in diskCounters)
+                {
+                    item.Counter_Read.Dispose();
+                    item.diskCounter_Write.Dispose();
+                    item.diskCounter_DiskTime.Dispose();
+                }
+                foreach (NetworkCounter item in networkCounters)
+                {
+                    item.NetworkUpload.Dispose();
+                    item.NetworkDownload.Dispose();
+                    item.NetworkBandwidth.Dispose();
+                }
             }
             catch (System.Exception ex)
             {
@@ -178,12 +190,13 @@ namespace Mascot_TX
             {
                 PerformanceCounterCategory diskCounterCagegory = new PerformanceCounterCategory("PhysicalDisk");
                 var InstanceNames = diskCounterCagegory.GetInstanceNames();
+                // A disk that is gone is dropped, as its counters would throw.
+                diskCounters.RemoveAll(x => !InstanceNames.Contains(x.InstanceName));
                 for (int i = 0; i < InstanceNames.Length; i++)
                 {
                     //Updated instance and add new.
                     string Name = InstanceNames[i];
-                    // Add-only and keyed by instance name, so repeated calls never duplicate a
-                    // disk. Instances that disappear stay in the list.
+                    // Keyed by instance name, so repeated calls never duplicate a disk.
                     if (!diskCounters.Any(x => x.InstanceName == Name))
                     {
                         DiskCounter item = new DiskCounter
@@ -254,11 +267,12 @@ namespace Mascot_TX
             {
                 PerformanceCounterCategory networkCounterCagegory = new PerformanceCounterCategory("Network Interface");
                 var InstanceNames = networkCounterCagegory.GetInstanceNames();
+                networkCounters.RemoveAll(x => !InstanceNames.Contains(x.InstanceName));
                 for (int i = 0; i < InstanceNames.Length; i++)
                 {
                     //Updated instance and add new.
                     string Name = InstanceNames[i];
-                    // Same add-only rule as the disk list.
+                    // Same rule as the disk list.
                     if (!networkCounters.Any(x => x.InstanceName == Name))
                     {
                         NetworkCounter item = new NetworkCounter
@@ -356,19 +370,27 @@ namespace Mascot_TX
             networkCard = networkCard.Replace(")", "]");
             networkCard = networkCard.Replace("#", "_");
 
-            PerformanceCounter Bandwidth = new PerformanceCounter("Network Interface", "Current Bandwidth", networkCard);
-            float MaxBandwidth = Bandwidth.NextValue();
+            float MaxBandwidth;
+            using (PerformanceCounter Bandwidth = new PerformanceCounter("Network Interface", "Current Bandwidth", networkCard))
+                MaxBandwidth = Bandwidth.NextValue();
 
-            PerformanceCounter uploadSpeed = new PerformanceCounter("Network Interface", "Bytes Sent/sec", networkCard);
-            PerformanceCounter downloadSpeed = new PerformanceCounter("Network Interface", "Bytes Received/sec", networkCard);
             float upload = 0;
             float download = 0;
 
-            // Sums ten back-to-back samples; dividing by MaxBandwidth * 10 below averages them.
-            for (int i = 0; i < 10; i++)
+            using (PerformanceCounter uploadSpeed = new PerformanceCounter("Network Interface", "Bytes Sent/sec", networkCard))
+            using (PerformanceCounter downloadSpeed = new PerformanceCounter("Network Interface", "Bytes Received/sec", networkCard))
             {
-                upload += uploadSpeed.NextValue();
-                download += downloadSpeed.NextValue();
+                // A rate counter's first reading is 0, so both are read once first. Then ten
+                // samples 100 ms apart are summed; dividing by MaxBandwidth * 10 below averages
+                // them.
+                uploadSpeed.NextValue();
+                downloadSpeed.NextValue();
+                for (int i = 0; i < 10; i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                    upload += uploadSpeed.NextValue();
+                    download += downloadSpeed.NextValue();
+                }
             }
 
             var UP = upload;
