@@ -219,10 +219,14 @@ namespace Mascot_TX
                 // handed back to the UI thread.
                 Task.Run(() =>
                 {
-                    if (dataContext.systemInfoHandler == null)
+                    // The system status menu may create the handler at the same time.
+                    lock (dataContext)
                     {
-                        dataContext.systemInfoHandler = new SystemInfoHandler(this);
-                        dataContext.systemInfoHandler.SystemInfoNotifyEventHandler += this.UpdateSystemInfo_Min;
+                        if (dataContext.systemInfoHandler == null)
+                        {
+                            dataContext.systemInfoHandler = new SystemInfoHandler(this);
+                            dataContext.systemInfoHandler.SystemInfoNotifyEventHandler += this.UpdateSystemInfo_Min;
+                        }
                     }
 
                     this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
@@ -480,9 +484,13 @@ namespace Mascot_TX
                             infoType = SystemInfoHelper.SystemInfoType.NET;
                         }
 
-                        if (dataContext.systemInfoHandler == null)
+                        lock (dataContext)
                         {
-                            dataContext.systemInfoHandler = new SystemInfoHandler(this);
+                            if (dataContext.systemInfoHandler == null)
+                            {
+                                dataContext.systemInfoHandler = new SystemInfoHandler(this);
+                                dataContext.systemInfoHandler.SystemInfoNotifyEventHandler += this.UpdateSystemInfo_Min;
+                            }
                         }
                         // MenuItemClicked runs on the UI thread because it works with windows.
                         this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
