@@ -48,7 +48,7 @@ namespace Mascot_TX
                     //  检测是否有相同名称的Process值。然后再判断ID是否是当前的ID。
                     //  若是则不做处理。
                     //  若不是则回传该Process。
-                    if (process.Id != currentProcess.Id && Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == currentProcess.MainModule.FileName)
+                    if (process.Id != currentProcess.Id && Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == process.MainModule.FileName)
                     {
                         result = process;
                         break;
