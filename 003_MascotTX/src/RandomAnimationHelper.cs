@@ -580,10 +580,12 @@ namespace Mascot_TX
                     {
                         // Only month and day are kept, projected onto the current year at
                         // midnight, so the window repeats yearly. For example, 04-30 to 05-02
-                        // matches from 30 April 00:00 until 2 May 00:00.
-                        DateTime startTime = new DateTime(now.Year, cfgPackage.StartTime.Month, cfgPackage.StartTime.Day);
-                        DateTime endTime = new DateTime(now.Year, cfgPackage.EndTime.Month, cfgPackage.EndTime.Day);
-                        if (now >= startTime && now <= endTime)
+                        // matches from 30 April 00:00 until 2 May 00:00. 29 February becomes the
+                        // 28th in other years. A start after the end spans the year end: 12-20 to
+                        // 01-05 matches from 20 December 00:00 until 5 January 00:00.
+                        DateTime startTime = cfgPackage.StartTime.AddYears(now.Year - cfgPackage.StartTime.Year).Date;
+                        DateTime endTime = cfgPackage.EndTime.AddYears(now.Year - cfgPackage.EndTime.Year).Date;
+                        if (startTime <= endTime ? now >= startTime && now <= endTime : now >= startTime || now <= endTime)
                         {
                             isSpecifiedTime = true;
                         }
