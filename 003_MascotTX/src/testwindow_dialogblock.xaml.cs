@@ -545,10 +545,10 @@ namespace Mascot_TX
                 dialog.TextBox_DialogContent.Text = contentItem.Content;
 
                 // 開始顯示字串時間
-                dialog.ComboBox_FrameStart.SelectedValue = contentItem.StartFrame;
+                dialog.ComboBox_FrameStart.SelectedValue = contentItem.StartFrame + 1;
 
                 // 字串顯示結束時間
-                dialog.ComboBox_FrameEnd.SelectedValue = contentItem.EndFrame;
+                dialog.ComboBox_FrameEnd.SelectedValue = contentItem.EndFrame + 1;
             }
             catch (Exception exc)
             {
