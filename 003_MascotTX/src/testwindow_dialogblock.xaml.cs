@@ -296,8 +296,8 @@ namespace Mascot_TX
 
         /// <summary>
         /// Example: 24 images of 42 ms played 3 times give 3024 ms, which is 3.024 s, 72 frames and
-        /// 72 images. A one-image animation played once passes bounds 1 and 1, so its time shows as
-        /// 0. Every caption range is then reset to none.
+        /// 72 images. A one-image animation played once passes bounds 1 and 1, so its time is that
+        /// image's delay. Every caption range is then reset to none.
         /// </summary>
         private void UpdateRepeatTimeData(int playTimes)
         {
@@ -310,7 +310,7 @@ namespace Mascot_TX
                 int totalImages = GetTotalImages();
 
                 // 以第一偵的 delay 時間來當作動畫的固定間隔
-                double totalSec = (double)GetAnimationDelay(this.CurrentAnimationFrameList, 1, totalImages) * this.PlayTimes / 1000;
+                double totalSec = (double)GetAnimationDelay(this.CurrentAnimationFrameList, 1, totalImages) / 1000;
 
                 // 顯示 : 總幀數 = (總秒數 * 1000毫秒) / 每幀持續時間 (skip delay time)
                 int totalFrames = GetTotalFrames((int)(totalSec * 1000));
@@ -444,8 +444,8 @@ namespace Mascot_TX
                 if (textContentBlockGroup.ComboBox_FrameStart.SelectedValue.GetType() != typeof(string) &&
                     textContentBlockGroup.ComboBox_FrameEnd.SelectedValue.GetType() != typeof(string))
                 {
-                    // [(20 - 5) * 42]/1000 = 0.63 ; = 15 * 42 = 630 ; 630/1000 = 0.63
-                    double totalSec = (double)GetAnimationDelay(this.CurrentAnimationFrameList, (int)textContentBlockGroup.ComboBox_FrameStart.SelectedItem - 1, (int)textContentBlockGroup.ComboBox_FrameEnd.SelectedItem - 1) / 1000;
+                    // [(20 - 5 + 1) * 42]/1000 = 0.672 ; = 16 * 42 = 672 ; 672/1000 = 0.672
+                    double totalSec = (double)GetAnimationDelay(this.CurrentAnimationFrameList, (int)textContentBlockGroup.ComboBox_FrameStart.SelectedItem, (int)textContentBlockGroup.ComboBox_FrameEnd.SelectedItem) / 1000;
                     // The caption's start frame is the summed delay of the images before the
                     // chosen one, counted in 42 ms frames, plus one. With 42 ms images, start
                     // image 5 sums images 1..4 = 168 ms, so it shows frame 5. Image 1 passes
@@ -471,10 +471,11 @@ namespace Mascot_TX
 
             try
             {
-                // Bounds are 1-based image positions, and both are inclusive. Equal bounds return
-                // zero without summing. Delays of 40, 50 and 60 give 150 for (1, 3) and 110 for
-                // (2, 3). Positions past the end of Frames add nothing.
-                if (startImage == endImage)
+                // Bounds are 1-based image positions, and both are inclusive. A start past the end
+                // returns zero without summing. Delays of 40, 50 and 60 give 150 for (1, 3) and 110
+                // for (2, 3). Positions past the end of Frames are the images of the later plays,
+                // so (4, 4) gives 40.
+                if (startImage > endImage)
                 {
                     return delay = 0;
                 }
@@ -484,10 +485,11 @@ namespace Mascot_TX
                     var index = animationFrameList.Frames.IndexOf(item) + 1;
 
                     // 複合動畫的 delay 只能依據固定間隔來進行計算
-                    if (index >= startImage && index <= endImage)
+                    for (; index <= endImage; index += animationFrameList.Frames.Count)
                     {
                         // Only the delay of the first entry of each combined frame is counted.
-                        delay += item[0].Delay;
+                        if (index >= startImage)
+                            delay += item[0].Delay;
                     }
                 }
             }
