@@ -37,6 +37,12 @@ namespace Mascot_TX
 
         public bool canShow = true;
 
+        /// <summary>
+        /// The colour of the hyperlink under the pointer before it was highlighted, put back when
+        /// the pointer leaves it.
+        /// </summary>
+        private Brush hyperlinkForeground;
+
         #endregion Field
 
         /// <summary>
@@ -268,9 +274,12 @@ namespace Mascot_TX
             {
                 var link = (Hyperlink)sender;
                 if (e.RoutedEvent.Name == "MouseEnter")
+                {
+                    hyperlinkForeground = link.Foreground;
                     link.Foreground = new SolidColorBrush(Color.FromRgb(0xFF, 0x60, 0x30));
+                }
                 else if (e.RoutedEvent.Name == "MouseLeave")
-                    link.Foreground = new SolidColorBrush(Color.FromRgb(0xFF, 0x60, 0x30));
+                    link.Foreground = hyperlinkForeground;
             }
             catch (Exception ex)
             {
