@@ -452,16 +452,20 @@ namespace Mascot_TX
                 if (File.Exists(filePath))
                 {
                     var textRange = new TextRange(this.TextBlockData.Document.ContentStart, this.TextBlockData.Document.ContentEnd);
-                    FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-                    // Load replaces the whole document with the file's content, which must be XAML
-                    // that a TextRange can read.
-                    textRange.Load(fs, DataFormats.Xaml);
-                    fs.Close();
+                    using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+                    {
+                        // Load replaces the whole document with the file's content, which must be
+                        // XAML that a TextRange can read.
+                        textRange.Load(fs, DataFormats.Xaml);
+                    }
                 }
             }
             catch (Exception ex)
             {
                 Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                // UpdateText then returns with the bubble hidden instead of showing the previous
+                // document.
+                throw;
             }
         }
 
