@@ -264,12 +264,14 @@ namespace Mascot_TX
         }
 
         /// <summary>
-        /// If the index is already 0, no frame change happens. Playback resumes from the frame
-        /// shown, with the last interval.
+        /// Shows frame 0 with its interval and plays on. An index already at 0 raises no change,
+        /// so frame 0 is shown directly then; UpdateAnimation may just have loaded a new animation.
         /// </summary>
         public void Restart()
         {
             // 重新整理
+            if (this.SelectedIndex == 0)
+                this.ChangeFrame(0);
             this.SelectedIndex = 0;
             this.Start();
         }
