@@ -309,15 +309,15 @@ namespace Mascot_TX
                     // Dictionary entries are replaced rather than edited in place. The 2020 lists
                     // remain untouched for other tags. Walking and running then share one list
                     // instance.
-                    WalkAround_MoveParametersList[AnimationTag_Action.WalkAround_Right] = WalkAround_MoveParameters_Right_2021;
-                    WalkAround_MoveParametersList[AnimationTag_Action.WalkAround_Right_Run] = WalkAround_MoveParameters_Right_2021;
+                    WalkAround_MoveParametersList[AnimationTag_Action.WalkAround_Left] = WalkAround_MoveParameters_Left_2021;
+                    WalkAround_MoveParametersList[AnimationTag_Action.WalkAround_Left_Run] = WalkAround_MoveParameters_Left_2021;
                 }
                 //Determine the version of Character dll whether OK .
                 if (new Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(AnimationGroup.GetAnimationPath(new AnimationGroup(AnimationLayer.Character, AnimationTag_Action.Walk_Right), ImageType.dll, AppInfo.BaseDir)).FileVersion) >= new Version(2, 2, 9, 0))
                 {
                     Direction_Right = Direction_X_2021;
-                    WalkAround_MoveParametersList[AnimationTag_Action.WalkAround_Left] = WalkAround_MoveParameters_Left_2021;
-                    WalkAround_MoveParametersList[AnimationTag_Action.WalkAround_Left_Run] = WalkAround_MoveParameters_Left_2021;
+                    WalkAround_MoveParametersList[AnimationTag_Action.WalkAround_Right] = WalkAround_MoveParameters_Right_2021;
+                    WalkAround_MoveParametersList[AnimationTag_Action.WalkAround_Right_Run] = WalkAround_MoveParameters_Right_2021;
                 }
             }
             catch (Exception ex)
