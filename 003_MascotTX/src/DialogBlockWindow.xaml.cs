@@ -37,6 +37,12 @@ namespace Mascot_TX
 
         public bool canShow = true;
 
+        /// <summary>
+        /// The colour of the hyperlink under the pointer before it was highlighted, put back when
+        /// the pointer leaves it.
+        /// </summary>
+        private Brush hyperlinkForeground;
+
         #endregion Field
 
         /// <summary>
@@ -268,9 +274,12 @@ namespace Mascot_TX
             {
                 var link = (Hyperlink)sender;
                 if (e.RoutedEvent.Name == "MouseEnter")
+                {
+                    hyperlinkForeground = link.Foreground;
                     link.Foreground = new SolidColorBrush(Color.FromRgb(0xFF, 0x60, 0x30));
+                }
                 else if (e.RoutedEvent.Name == "MouseLeave")
-                    link.Foreground = new SolidColorBrush(Color.FromRgb(0xFF, 0x60, 0x30));
+                    link.Foreground = hyperlinkForeground;
             }
             catch (Exception ex)
             {
@@ -443,16 +452,20 @@ namespace Mascot_TX
                 if (File.Exists(filePath))
                 {
                     var textRange = new TextRange(this.TextBlockData.Document.ContentStart, this.TextBlockData.Document.ContentEnd);
-                    FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-                    // Load replaces the whole document with the file's content, which must be XAML
-                    // that a TextRange can read.
-                    textRange.Load(fs, DataFormats.Xaml);
-                    fs.Close();
+                    using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+                    {
+                        // Load replaces the whole document with the file's content, which must be
+                        // XAML that a TextRange can read.
+                        textRange.Load(fs, DataFormats.Xaml);
+                    }
                 }
             }
             catch (Exception ex)
             {
                 Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                // UpdateText then returns with the bubble hidden instead of showing the previous
+                // document.
+                throw;
             }
         }
 
