@@ -13,8 +13,11 @@ namespace Mascot_TX
         {
             try
             {
-                BitmapImage image = new BitmapImage(new Uri(imagePath));
+                BitmapImage image = new BitmapImage();
+                image.BeginInit();
                 image.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+                image.UriSource = new Uri(imagePath);
+                image.EndInit();
                 return image;
             }
             catch (Exception ex)
