@@ -13,8 +13,9 @@ namespace Mascot_TX
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // The original image is returned if a cast throws.
-            var BitmapSource = (BitmapSource)values[0];
+            // The original image is returned if a cast throws; a first value that is not yet a
+            // bitmap gives null.
+            var BitmapSource = values[0] as BitmapSource;
 
             try
             {
