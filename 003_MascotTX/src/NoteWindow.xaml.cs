@@ -177,6 +177,9 @@ namespace Mascot_TX {
 						// Without a link, nothing in the document changes, even if the text was
 						// edited.
 						if(!string.IsNullOrWhiteSpace(hyperlink.Link)) {
+							// Uri throws for text that is not an absolute URI before the document is
+							// changed, and the catch below logs it.
+							Uri navigateUri = new Uri(hyperlink.Link);
 							if(string.IsNullOrWhiteSpace(hyperlink.Text)) {
 								// Empty text would leave the hyperlink with nothing to click, so a
 								// placeholder is used.
@@ -192,9 +195,7 @@ namespace Mascot_TX {
 							link.RequestNavigate += delegate(object sender, RequestNavigateEventArgs args) {
 								Process.Start(args.Uri.ToString());
 							};
-							// Uri throws for text that is not an absolute URI, and the catch below
-							// logs it.
-							link.NavigateUri = new Uri(hyperlink.Link);
+							link.NavigateUri = navigateUri;
 						}
 					}
 				}
