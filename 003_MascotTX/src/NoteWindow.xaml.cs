@@ -220,10 +220,10 @@ namespace Mascot_TX {
 			try {
 				if(File.Exists(_fileName)) {
 					TextRange tr = new TextRange(mainRTB.Document.ContentStart, mainRTB.Document.ContentEnd);
-					FileStream fs = new FileStream(_fileName, FileMode.OpenOrCreate);
-					// Loading into the whole-document range replaces all current content.
-					tr.Load(fs, DataFormats.Xaml);
-					fs.Close();
+					using(FileStream fs = new FileStream(_fileName, FileMode.OpenOrCreate)) {
+						// Loading into the whole-document range replaces all current content.
+						tr.Load(fs, DataFormats.Xaml);
+					}
 				}
 			} catch(Exception er) {
 				Logger.WriteLog(1, "Error : {0}", new object[]{ er.ToString() });
