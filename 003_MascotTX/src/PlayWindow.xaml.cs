@@ -166,7 +166,8 @@ namespace Mascot_TX
                 Rectangle dataRect = Rectangle.Empty;
 
                 string[] files = Directory.GetFiles(randomFilePath, "*.*", SearchOption.AllDirectories)
-                .Where(x => x.EndsWith(".bmp") || x.EndsWith(".gif") || x.EndsWith(".exif") || x.EndsWith(".jpg") || x.EndsWith(".png") || x.EndsWith(".tif") || x.EndsWith(".mp4") || x.EndsWith(".wmv")).ToArray();
+                .Where(x => x.EndsWith(".bmp", StringComparison.OrdinalIgnoreCase) || x.EndsWith(".gif", StringComparison.OrdinalIgnoreCase) || x.EndsWith(".exif", StringComparison.OrdinalIgnoreCase) || x.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) ||
+                            x.EndsWith(".png", StringComparison.OrdinalIgnoreCase) || x.EndsWith(".tif", StringComparison.OrdinalIgnoreCase) || x.EndsWith(".mp4", StringComparison.OrdinalIgnoreCase) || x.EndsWith(".wmv", StringComparison.OrdinalIgnoreCase)).ToArray();
 
                 if (files.Count() == 0)
                 {
@@ -176,7 +177,7 @@ namespace Mascot_TX
                 int randomIndex = sequentialSeed % files.Count();
                 sequentialSeed++;
 
-                if (files[randomIndex].EndsWith(".mp4") || files[randomIndex].EndsWith(".wmv"))
+                if (files[randomIndex].EndsWith(".mp4", StringComparison.OrdinalIgnoreCase) || files[randomIndex].EndsWith(".wmv", StringComparison.OrdinalIgnoreCase))
                 {
                     CloseTimer.Stop();
                     Logger.log_trace("PlayWindow : Video", MethodBase.GetCurrentMethod());
@@ -189,7 +190,7 @@ namespace Mascot_TX
                 {
                     Logger.log_trace("PlayWindow : Image", MethodBase.GetCurrentMethod());
                     CloseTimer.Start();
-                    if (files[randomIndex].EndsWith(".gif"))
+                    if (files[randomIndex].EndsWith(".gif", StringComparison.OrdinalIgnoreCase))
                     {
                         AnimationBehavior.SetSourceUri(RandomImage_gif, new Uri(files[randomIndex]));
                         // Solve gif image size 0x0
