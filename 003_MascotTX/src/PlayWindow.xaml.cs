@@ -66,7 +66,7 @@ namespace Mascot_TX
             {
                 if ((bool)e.NewValue == true)
                 {
-                    if (FilePicker() && !isFirstOpen)
+                    if (!isFirstOpen && FilePicker())
                     {
                         RootGrid.Visibility = Visibility.Visible;
                     }
