@@ -138,7 +138,7 @@ namespace Mascot_TX
                             }
                             continue;
                         }
-                        System.Drawing.Point LeftTop = new System.Drawing.Point(Math.Sign(windowRect.Left), Math.Sign(windowRect.Top));
+                        System.Drawing.Point LeftTop = new System.Drawing.Point(windowRect.Left, windowRect.Top);
                         if (workingArea.Contains(LeftTop))
                         {
                             return true;
@@ -157,7 +157,7 @@ namespace Mascot_TX
                     }
                     else
                     {
-                        System.Drawing.Point LeftTop = new System.Drawing.Point(Math.Sign(windowRect.Left), Math.Sign(windowRect.Top));
+                        System.Drawing.Point LeftTop = new System.Drawing.Point(windowRect.Left, windowRect.Top);
                         if (workingArea.Contains(LeftTop))
                         {
                             return true;
