@@ -489,7 +489,7 @@ namespace Mascot_TX
                 }
                 if (offset_Y != 0)
                 {
-                    if (_Y - collisionValue_width <= currnetScreen.screen.WorkingArea.Y / Y_Scale)
+                    if (_Y - collisionValue_height <= currnetScreen.screen.WorkingArea.Y / Y_Scale)
                     {
                         _Y = currnetScreen.screen.WorkingArea.Y / Y_Scale;
                         newWindowPostion.WindowSide_Y = WindowPosition.Top;
