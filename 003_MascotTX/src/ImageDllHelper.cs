@@ -124,6 +124,8 @@ namespace Mascot_TX
             catch (Exception ex)
             {
                 Logger.log_error("Error : " + ex.ToString(), 0, System.Reflection.MethodBase.GetCurrentMethod());
+                // A step after LoadDll threw, so the loaded library is freed here.
+                FreeDll(DllHandle);
             }
 
             return images;
