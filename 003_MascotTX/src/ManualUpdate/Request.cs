@@ -15,10 +15,12 @@ namespace Mascot_TX.ManualUpdate
             try
             {
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
-                HttpClient request = new HttpClient();
-                StringContent content = new StringContent(xmlString, Encoding.UTF8, "text/xml");
-                HttpResponseMessage responseMessage = await request.PostAsync(reqestUrl, content);
-                response = await responseMessage.Content.ReadAsStringAsync();
+                using (HttpClient request = new HttpClient())
+                using (StringContent content = new StringContent(xmlString, Encoding.UTF8, "text/xml"))
+                using (HttpResponseMessage responseMessage = await request.PostAsync(reqestUrl, content))
+                {
+                    response = await responseMessage.Content.ReadAsStringAsync();
+                }
             }
             catch (Exception ex)
             {
@@ -32,14 +34,15 @@ namespace Mascot_TX.ManualUpdate
         {
             try
             {
-                WebClient webClient = new WebClient();
-
-                webClient.DownloadProgressChanged += (sender, eventArgs) =>
+                using (WebClient webClient = new WebClient())
                 {
-                    downloadProgressChangedCallback(downloadedBytes + eventArgs.BytesReceived, totalBytes, updatePercenteage, downloadProgressCallback);
-                };
+                    webClient.DownloadProgressChanged += (sender, eventArgs) =>
+                    {
+                        downloadProgressChangedCallback(downloadedBytes + eventArgs.BytesReceived, totalBytes, updatePercenteage, downloadProgressCallback);
+                    };
 
-                await webClient.DownloadFileTaskAsync(fileUrl, filePath);
+                    await webClient.DownloadFileTaskAsync(fileUrl, filePath);
+                }
 
                 return true;
             }
