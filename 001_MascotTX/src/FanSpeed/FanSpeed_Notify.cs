@@ -24,12 +24,12 @@ namespace FanSpeed
         private DispatcherTimer Timer;
         private bool isInit = false;
 
-        private static readonly DependencyPropertyKey RunningOnFanSpeedPropertyKey = DependencyProperty.RegisterReadOnly("RunningFanSpeed", typeof(FanSpeed_NB), typeof(FanSpeedNotify), new FrameworkPropertyMetadata(new FanSpeed_NB(), OnFanSpeedChanged));
-        public static readonly DependencyProperty RunningOnFanSpeedProperty = RunningOnFanSpeedPropertyKey.DependencyProperty;
+        private static readonly DependencyPropertyKey RunningFanSpeedPropertyKey = DependencyProperty.RegisterReadOnly("RunningFanSpeed", typeof(FanSpeed_NB), typeof(FanSpeedNotify), new FrameworkPropertyMetadata(new FanSpeed_NB(), OnFanSpeedChanged));
+        public static readonly DependencyProperty RunningFanSpeedProperty = RunningFanSpeedPropertyKey.DependencyProperty;
 
         public event DependencyPropertyChangedEventHandler FanSpeedChanged;
 
-        public FanSpeed_NB RunningFanSpeed { get => (FanSpeed_NB)GetValue(RunningOnFanSpeedProperty); private set => SetValue(RunningOnFanSpeedPropertyKey, value); }
+        public FanSpeed_NB RunningFanSpeed { get => (FanSpeed_NB)GetValue(RunningFanSpeedProperty); private set => SetValue(RunningFanSpeedPropertyKey, value); }
         public FanSpeedNotify()
         {
             Logger.PlugInLog_init(MethodBase.GetCurrentMethod().DeclaringType.Name, "Plugin");
@@ -44,8 +44,8 @@ namespace FanSpeed
             try
             {
                 isInit = InitializeATKACPIDevice_Dll();
-                uint GetType = GetATKACPIDeviceType_Dll();
-                if (isInit && GetType == 2)
+                uint deviceType = GetATKACPIDeviceType_Dll();
+                if (isInit && deviceType == 2)
                 {
                     Timer = new DispatcherTimer();
                     Timer.Interval = TimeSpan.FromMilliseconds(1000 * 10);
@@ -54,7 +54,7 @@ namespace FanSpeed
                 }
                 else
                 {
-                    Logger.log_trace($"isInit : {(isInit ? "true" : "false")}, GetATKACPIDeviceType_Dll : {GetType}", MethodBase.GetCurrentMethod());
+                    Logger.log_trace($"isInit : {(isInit ? "true" : "false")}, GetATKACPIDeviceType_Dll : {deviceType}", MethodBase.GetCurrentMethod());
                     return false;
                 }
 
