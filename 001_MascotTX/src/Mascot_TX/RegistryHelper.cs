@@ -23,7 +23,7 @@ namespace Mascot_TX
                     var v = RegistryHelper.Get(AppInfo.ProgramRegSubKey, RegistryHive.LocalMachine, "Debug");
                     if (v != null)
                     {
-                        isDebugModeEnable = String.Compare(((string)v), "On", true) == 0;
+                        isDebugModeEnable = String.Compare((string)v, "On", true) == 0;
                     }
                     else
                     {
@@ -46,7 +46,7 @@ namespace Mascot_TX
                     var v = RegistryHelper.Get(AppInfo.DiagnosisRegSubKey, RegistryHive.LocalMachine, "Debug");
                     if (v != null)
                     {
-                        isDiagnosisModeEnable = String.Compare(((string)v), "On", true) == 0;
+                        isDiagnosisModeEnable = String.Compare((string)v, "On", true) == 0;
                     }
                     else
                     {
@@ -121,7 +121,7 @@ namespace Mascot_TX
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogType.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
                 return false;
             }
             return true;
@@ -163,20 +163,20 @@ namespace Mascot_TX
         {
             try
             {
-                var ryk = Assembly.GetExecutingAssembly().GetName().Name;
-                var vlu = Assembly.GetExecutingAssembly().Location;
-                var url = $"\"{vlu}\" {AppInfo.Command_startup}";
-                var result = (string)Get($"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", RegistryHive.LocalMachine, ryk);
+                var registryValueName = Assembly.GetExecutingAssembly().GetName().Name;
+                var programPath = Assembly.GetExecutingAssembly().Location;
+                var registryValue = $"\"{programPath}\" {AppInfo.Command_startup}";
+                var winLogonValue = (string)Get($"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", RegistryHive.LocalMachine, registryValueName);
                 // Startup counts as enabled only when the machine-wide Run entry exactly matches
                 // the quoted path plus the startup argument. A moved executable therefore reads as
                 // off.
-                if (!string.IsNullOrWhiteSpace(result) && result.Equals(url))
+                if (!string.IsNullOrWhiteSpace(winLogonValue) && winLogonValue.Equals(registryValue))
                 {
-                    var r = (string)Get(AppInfo.ProgramRegSubKey, RegistryHive.CurrentUser, "startup");
+                    var startup = (string)Get(AppInfo.ProgramRegSubKey, RegistryHive.CurrentUser, "startup");
 
                     // A missing or blank per-user "startup" value counts as On, so a fresh user
                     // inherits the machine-wide Run entry.
-                    if (string.IsNullOrWhiteSpace(r) || r.Equals("On"))
+                    if (string.IsNullOrWhiteSpace(startup) || startup.Equals("On"))
                         return true;
                     return false;
                 }
@@ -195,26 +195,26 @@ namespace Mascot_TX
             bool isSet = true;
             try
             {
-                var ryk = Assembly.GetExecutingAssembly().GetName().Name;
-                var vlu = Assembly.GetExecutingAssembly().Location;
-                var url = $"\"{vlu}\" {AppInfo.Command_startup}";
-                var result = (string)Get($"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", RegistryHive.LocalMachine, ryk);
+                var registryValueName = Assembly.GetExecutingAssembly().GetName().Name;
+                var programPath = Assembly.GetExecutingAssembly().Location;
+                var registryValue = $"\"{programPath}\" {AppInfo.Command_startup}";
+                var winLogonValue = (string)Get($"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", RegistryHive.LocalMachine, registryValueName);
                 // The HKLM Run entry is only written, never removed. Turning startup off only
                 // flips the per-user "startup" flag to "Off". Elevation is requested only when the
                 // entry is missing or differs from the expected command line.
-                if (string.IsNullOrWhiteSpace(result) || !result.Equals(url))
+                if (string.IsNullOrWhiteSpace(winLogonValue) || !winLogonValue.Equals(registryValue))
                 {
                     // The inner quotes are backslash-escaped so that reg.exe stores them
                     // literally. For example, C:\A\B.exe is stored as "C:\A\B.exe" followed by the
                     // startup argument, which is exactly the form compared against above.
-                    var ustr = $"\\\"{vlu}\\\" {AppInfo.Command_startup}";
-                    var reg = @"HKLM\SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
-                    isSet = Set_Admin($"add \"{reg}\" /t REG_SZ /reg:64 /f /v \"{ryk}\" /d \"{ustr}\"");
+                    var registryValue_Admin = $"\\\"{programPath}\\\" {AppInfo.Command_startup}";
+                    var registryPath_Admin = @"HKLM\SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
+                    isSet = Set_Admin($"add \"{registryPath_Admin}\" /t REG_SZ /reg:64 /f /v \"{registryValueName}\" /d \"{registryValue_Admin}\"");
                 }
-                var vrd = "startup";
+                var startup = "startup";
                 // This runs even when elevation was declined. Set writes to HKCU, so it needs no
                 // admin rights.
-                isSet &= Set(AppInfo.ProgramRegSubKey, RegistryHive.CurrentUser, vrd, isStartUp ? "On" : "Off");
+                isSet &= Set(AppInfo.ProgramRegSubKey, RegistryHive.CurrentUser, startup, isStartUp ? "On" : "Off");
             }
             catch (Exception ex)
             {
@@ -267,13 +267,13 @@ namespace Mascot_TX
                     Logger.enable(Logger.LogMask.LOG_KTD);
                 }
 
-                var reg_resolution = Get(AppInfo.ProgramRegSubKey, RegistryHive.LocalMachine, "LogLevel");
-                if (reg_resolution != null)
+                var logLevel = Get(AppInfo.ProgramRegSubKey, RegistryHive.LocalMachine, "LogLevel");
+                if (logLevel != null)
                 {
-                    Logger.log_info($"Change the log level to {((string)reg_resolution).ToLower()}", MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name);
+                    Logger.log_info($"Change the log level to {((string)logLevel).ToLower()}", MethodBase.GetCurrentMethod().DeclaringType.FullName, MethodBase.GetCurrentMethod().Name);
                     // Matching is case-insensitive. Any unrecognised value, including an empty
                     // one, falls back to errors only, the same as when LogLevel is missing.
-                    switch ((((string)reg_resolution).ToLower()))
+                    switch (((string)logLevel).ToLower())
                     {
                         case "verbose":
                             Logger.enable(Logger.LogMask.LOG_ALL);
@@ -335,7 +335,7 @@ namespace Mascot_TX
             }
             catch (Exception e)
             {
-                Logger.WriteLog(LogType.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
             return isInstalled;
         }
