@@ -10,7 +10,7 @@ namespace SetupHelper
             Registry.ProgramRegSubKey = Parameters.ProgramRegSubKey;
 
             Logger.Open(true, Parameters.AppName, "Setup");
-            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Setup Start: {0}----------------------------", Parameters.AppName.ToString());
+            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Setup Start: {0}----------------------------", Parameters.AppName);
             Logger.WriteLine(Logger.Loglevel.INFO, "Enable Debug Mode: {0}", Registry.DebugEnable);
 
             if (args.Length < 1)
@@ -56,7 +56,7 @@ namespace SetupHelper
                 }
             }
 
-            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Setup End: {0}----------------------------", Parameters.AppName.ToString());
+            Logger.WriteLine(Logger.Loglevel.INFO, "----------------------------Setup End: {0}----------------------------", Parameters.AppName);
             Logger.Close();
         }
 

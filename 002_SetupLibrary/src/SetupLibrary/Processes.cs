@@ -116,7 +116,7 @@ namespace SetupLibrary
                     Logger.WriteLine(Logger.Loglevel.ERROR, "Close Process Exception, Reason:\n{0}", ex.ToString());
                     // Kill is only tried once the graceful close has failed, so Kill counts forced
                     // stops and Fail counts processes that survived even that.
-                    if (Kill(new List<Process>() { process }.ToArray(), timeoutExitProcess) > 0)
+                    if (Kill(new[] { process }, timeoutExitProcess) > 0)
                         stopResult.Kill++;    // 強制終止
                     else
                         stopResult.Fail++;    // 失敗
