@@ -85,11 +85,11 @@ namespace SetupHelper
         {
             try
             {
-                using (System.Security.Cryptography.X509Certificates.X509Chain c2 = new System.Security.Cryptography.X509Certificates.X509Chain())
+                using (System.Security.Cryptography.X509Certificates.X509Chain chain = new System.Security.Cryptography.X509Certificates.X509Chain())
                 {
-                    c2.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.NoCheck;
-                    c2.ChainPolicy.VerificationFlags = System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreNotTimeValid;
-                    return c2.Build(x509Certificate2);
+                    chain.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.NoCheck;
+                    chain.ChainPolicy.VerificationFlags = System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreNotTimeValid;
+                    return chain.Build(x509Certificate2);
                 }
             }
             catch (Exception e)
