@@ -17,7 +17,10 @@ namespace SetupHelper
                     throw new Exception("File name is null");
 
                 string lnkPath = Path.Combine(Parameters.CommonDesktopDir, $"{fileName}.lnk");
-                dynamic shell = Activator.CreateInstance(new Func<Type>(() => { try { return Marshal.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8")); } catch (PlatformNotSupportedException) { return typeof(IWshRuntimeLibrary.WshShell); } })()); // No COM (Mono): WScript.Shell stand-in, stubs/IWshRuntimeLibrary
+                Type shellType;
+                try { shellType = Marshal.GetTypeFromCLSID(new Guid("72C24DD5-D70A-438B-8A42-98424B88AFB8")); }
+                catch (PlatformNotSupportedException) { shellType = typeof(IWshRuntimeLibrary.WshShell); } // No COM (Mono): WScript.Shell stand-in, stubs/IWshRuntimeLibrary
+                dynamic shell = Activator.CreateInstance(shellType);
                 dynamic newShortcut = shell.CreateShortcut(lnkPath);
                 newShortcut.TargetPath = Parameters.ProcessPath;
                 newShortcut.WorkingDirectory = Path.Combine(Parameters.AppProgramFileDir); // App installed dir
