@@ -90,7 +90,7 @@ namespace Mascot_TX
             }
             catch (Exception err)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", err.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", err.ToString());
             }
         }
 
@@ -584,7 +584,7 @@ namespace Mascot_TX
             }
             catch (Exception err)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", err.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", err.ToString());
             }
             return message;
         }
@@ -608,7 +608,7 @@ namespace Mascot_TX
             }
             catch (Exception err)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", err.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", err.ToString());
             }
 
         }
@@ -624,7 +624,7 @@ namespace Mascot_TX
             }
             catch (Exception err)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", err.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", err.ToString());
             }
 
         }
@@ -672,7 +672,7 @@ namespace Mascot_TX
             }
             catch (Exception err)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", err.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", err.ToString());
             }
 
         }
@@ -699,7 +699,7 @@ namespace Mascot_TX
             }
             catch (Exception err)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", err.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", err.ToString());
             }
             return message;
         }

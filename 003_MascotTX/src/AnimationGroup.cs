@@ -64,7 +64,7 @@ namespace Mascot_TX
                         else
                         {
                             string defaultPath = Path.Combine(basePath, animationType, "Image_Dll", animationTag) + ".dll";
-                            Logger.WriteLog(LogType.Warning, "Use the origin path, dll not exist : {0}. Return unconverted path : {1}", finalPath, defaultPath);
+                            Logger.WriteLog(LogType.WARNING_LOG, "Use the origin path, dll not exist : {0}. Return unconverted path : {1}", finalPath, defaultPath);
                             return defaultPath;
                         }
                     }

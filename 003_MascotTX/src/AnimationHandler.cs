@@ -265,7 +265,7 @@ namespace Mascot_TX
         {
             if (animation == null || animation.Frames.Count == 0)
             {
-                Logger.WriteLog(Logger.LogLevel.Warn, "Layer : {0}, no frames to play : {1}", LayerKey,
+                Logger.WriteLog(LogType.WARNING_LOG, "Layer : {0}, no frames to play : {1}", LayerKey,
                     animation == null ? "null" : animation.Event_Parameter.AnimationGroupParameter.Character_Action.ToString());
                 return false;
             }

@@ -250,7 +250,7 @@ namespace Mascot_TX
             // current frame and interval stay as they are.
             if(this.AnimationData == null||this.AnimationData.Frames.Count() == 0)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "AnimationData is null : {0}, or Frame count is 0 : {1}. Can not start.",
+                Logger.WriteLog(LogType.ERROR_LOG, "AnimationData is null : {0}, or Frame count is 0 : {1}. Can not start.",
                     (this.AnimationData == null)?"True":"False",
                     (this.AnimationData != null && this.AnimationData.Frames.Count() == 0)?"True":"False");
                 return;
@@ -351,7 +351,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             
         }
@@ -401,7 +401,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -428,7 +428,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             
         }

@@ -74,7 +74,7 @@ namespace Mascot_TX
                 {
                     foreach (var item in args)
                     {
-                        Logger.WriteLog((int)Logger.Level.Trace, "arg : {0}", item);
+                        Logger.WriteLog(LogType.TRACE_LOG, "arg : {0}", item);
                     }
                 }
             }
@@ -235,7 +235,7 @@ namespace Mascot_TX
                 {
                     var viewModle = (MainWindowViewModel)MainWindow.DataContext;
                     viewModle.UpdateAppTopmost();
-                    Logger.WriteLog((int)Logger.Level.Trace, "Update the state of the Topmost : {0}", viewModle.isTopmost);
+                    Logger.WriteLog(LogType.TRACE_LOG, "Update the state of the Topmost : {0}", viewModle.isTopmost);
                     // A Left key-up is pushed through the input pipeline. Handlers can tell it
                     // apart from a real key by the "AppDeactivated" Source.
                     InputManager.Current.ProcessInput(new KeyEventArgs(Keyboard.PrimaryDevice, Keyboard.PrimaryDevice.ActiveSource, 0, Key.Left) { RoutedEvent = Keyboard.KeyUpEvent, Source = "AppDeactivated" });
@@ -243,7 +243,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.Level.Exception, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -261,7 +261,7 @@ namespace Mascot_TX
                 // executable is left as it is.
                 if (result == null)
                 {
-                    Logger.WriteLog((int)Logger.Level.Info, "GpuPreference is not null. => Set GpuPreference to power saving mode.");
+                    Logger.WriteLog(LogType.INFO_LOG, "GpuPreference is not null. => Set GpuPreference to power saving mode.");
 
                     RegistryHelper.Set(
                         AppInfo.UserGpuPreferencesRegSubKey,
@@ -271,12 +271,12 @@ namespace Mascot_TX
                 }
                 else
                 {
-                    Logger.WriteLog((int)Logger.Level.Info, "GpuPreference is not null. (current : {0})", (string)result);
+                    Logger.WriteLog(LogType.INFO_LOG, "GpuPreference is not null. (current : {0})", (string)result);
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.Level.Exception, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 

@@ -69,7 +69,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -205,7 +205,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -221,7 +221,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -235,7 +235,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -249,7 +249,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -258,13 +258,13 @@ namespace Mascot_TX
             try
             {
                 var url = ((Hyperlink)e.Source).NavigateUri.ToString();
-                Logger.WriteLog(Logger.LogLevel.Info, "Open uri : {0}", url);
+                Logger.WriteLog(LogType.INFO_LOG, "Open uri : {0}", url);
                 // A URL string goes to the shell, which opens it with the default handler.
                 System.Diagnostics.Process.Start(url);
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -283,7 +283,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -360,7 +360,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -395,7 +395,7 @@ namespace Mascot_TX
                     }
                     else
                     {
-                        Logger.WriteLog(Logger.LogLevel.Warn, "File not exist : {0}", contentItem.Content);
+                        Logger.WriteLog(LogType.WARNING_LOG, "File not exist : {0}", contentItem.Content);
                         return;
                     }
                 }
@@ -423,7 +423,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -441,7 +441,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -462,7 +462,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                 // UpdateText then returns with the bubble hidden instead of showing the previous
                 // document.
                 throw;
@@ -492,7 +492,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -508,7 +508,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -527,7 +527,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -540,7 +540,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -562,7 +562,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -578,7 +578,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return defaultValue;
@@ -595,7 +595,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return defaultValue;
@@ -648,7 +648,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return dirContent;

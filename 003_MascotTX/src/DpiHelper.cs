@@ -27,7 +27,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return result;
@@ -52,7 +52,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return result;
@@ -104,7 +104,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                 // Any failure reports the rect as off-screen, so a stored position gets replaced
                 // by a default slot.
                 return false;
@@ -145,7 +145,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return resultScreenList;
@@ -176,7 +176,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return hmonitorList;
@@ -199,7 +199,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return result;

@@ -27,7 +27,7 @@ namespace Mascot_TX
 
 						if (routes.Count() == 0)
 						{
-							Logger.WriteLog(LoggerType.Error, "Error : No acceptable file in the folder.");
+							Logger.WriteLog(LogType.ERROR_LOG, "Error : No acceptable file in the folder.");
 						}
 						else
 						{
@@ -43,7 +43,7 @@ namespace Mascot_TX
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(LoggerType.Error, "Error : {0}", ex.ToString());
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
 			}
 
 			return result;
@@ -71,7 +71,7 @@ namespace Mascot_TX
 					}
 					catch (Exception ex)
 					{
-						Logger.WriteLog(LoggerType.Error, "Error : {0}", ex.ToString());
+						Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
 					}
 
 					foreach (var item in filePaths)
@@ -88,7 +88,7 @@ namespace Mascot_TX
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(LoggerType.Error, "Error : {0}", ex.ToString());
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
 			}
 
 
@@ -140,7 +140,7 @@ namespace Mascot_TX
 						index = MathExtension.GetRandomValue(0, routes.Count - 1);
 					}
 					else
-						Logger.WriteLog(LoggerType.UnknownArguments, "Unknown key : {0}", key);
+						Logger.WriteLog(LogType.WARNING_LOG, "Unknown key : {0}", key);
 
 					//Loop
 					if (index < 0)
@@ -156,7 +156,7 @@ namespace Mascot_TX
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(LoggerType.Error, "Error : {0}", ex.ToString());
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
 			}
 
 			// An empty folder or an exception stores an empty string, so the next call starts
@@ -377,7 +377,7 @@ namespace Mascot_TX
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(LoggerType.Error, "Error : {0}", ex.ToString());
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
 			}
 
 			return path;
@@ -396,7 +396,7 @@ namespace Mascot_TX
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(LoggerType.Error, "Error : {0}", ex.ToString());
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
 
 				return false;
 			}

@@ -63,7 +63,7 @@ namespace Mascot_TX
 			}
 			catch (Exception ex)
 			{
-				Logger.WriteLog(LoggerType.Error, "Error : {0}", ex.ToString());
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
 			}
 }
 

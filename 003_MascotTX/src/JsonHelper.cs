@@ -654,7 +654,7 @@ namespace Mascot_TX
     /// Each type is a separate bit so several can be combined in one mask. ALL_LOG is -1, with
     /// every bit set, so it matches any type.
     /// </summary>
-    internal partial class LogType
+    internal class LogType
     {
         public const int ERROR_LOG = 0x01;
         public const int WARNING_LOG = 0x02;
@@ -662,6 +662,7 @@ namespace Mascot_TX
         public const int TRACE_LOG = 0x08;
         public const int DEBUG_LOG = 0x10;
         public const int FATAL_LOG = 0x20;
+        public const int VERBOSE_LOG = 0x40;
         public const int ALL_LOG = -1;
     }
 

@@ -18,29 +18,6 @@ namespace Mascot_TX
     {
         private static readonly int pid = Process.GetCurrentProcess().Id;
 
-        /// <summary>Message types, named as the app's windows name them.</summary>
-        internal static class LogLevel
-        {
-            public const int Error = global::Mascot_TX.LogType.ERROR_LOG, ERROR = Error;
-            public const int Warn = global::Mascot_TX.LogType.WARNING_LOG;
-            public const int Info = global::Mascot_TX.LogType.INFO_LOG;
-            public const int Status = global::Mascot_TX.LogType.TRACE_LOG, Trace = Status;
-            public const int Debug = global::Mascot_TX.LogType.DEBUG_LOG, DEBUG = Debug;
-            public const int Verbose = 0x40;
-        }
-
-        internal static class Level
-        {
-            public const int Exception = global::Mascot_TX.LogType.ERROR_LOG;
-            public const int Info = global::Mascot_TX.LogType.INFO_LOG;
-            public const int Trace = global::Mascot_TX.LogType.TRACE_LOG;
-        }
-
-        internal static class LogType
-        {
-            public const int Error = global::Mascot_TX.LogType.ERROR_LOG;
-        }
-
         /// <summary>Levels for enable: each includes every type below it.</summary>
         internal static class LogMask
         {
@@ -120,7 +97,7 @@ namespace Mascot_TX
                 {
                     top <<= 1;
                 }
-                GlobalVariable.gFlag = level < 0 ? global::Mascot_TX.LogType.ALL_LOG : (int)(top - 1);
+                GlobalVariable.gFlag = level < 0 ? LogType.ALL_LOG : (int)(top - 1);
             }
         }
 
@@ -157,17 +134,17 @@ namespace Mascot_TX
 
         public static void log_error(string msg, int logLVL = 0, MethodBase MethodBase = null, int viewNum = 0)
         {
-            Write(global::Mascot_TX.LogType.ERROR_LOG, GetMethodName(MethodBase), msg);
+            Write(LogType.ERROR_LOG, GetMethodName(MethodBase), msg);
         }
 
         public static void log_info(string msg, string className, string methodName)
         {
-            Write(global::Mascot_TX.LogType.INFO_LOG, className + "." + methodName, msg);
+            Write(LogType.INFO_LOG, className + "." + methodName, msg);
         }
 
         public static void log_trace(string msg, MethodBase method)
         {
-            Write(global::Mascot_TX.LogType.TRACE_LOG, GetMethodName(method), msg);
+            Write(LogType.TRACE_LOG, GetMethodName(method), msg);
         }
 
         /// <summary>
@@ -212,13 +189,13 @@ namespace Mascot_TX
         {
             switch (type)
             {
-                case global::Mascot_TX.LogType.ERROR_LOG: return "ERROR";
-                case global::Mascot_TX.LogType.WARNING_LOG: return "WARNING";
-                case global::Mascot_TX.LogType.INFO_LOG: return "INFO";
-                case global::Mascot_TX.LogType.TRACE_LOG: return "TRACE";
-                case global::Mascot_TX.LogType.DEBUG_LOG: return "DEBUG";
-                case global::Mascot_TX.LogType.FATAL_LOG: return "FATAL";
-                case LogLevel.Verbose: return "VERBOSE";
+                case LogType.ERROR_LOG: return "ERROR";
+                case LogType.WARNING_LOG: return "WARNING";
+                case LogType.INFO_LOG: return "INFO";
+                case LogType.TRACE_LOG: return "TRACE";
+                case LogType.DEBUG_LOG: return "DEBUG";
+                case LogType.FATAL_LOG: return "FATAL";
+                case LogType.VERBOSE_LOG: return "VERBOSE";
                 default: return type.ToString();
             }
         }
@@ -229,7 +206,7 @@ namespace Mascot_TX
             {
                 try
                 {
-                    if (!GlobalVariable.gInit || (type != global::Mascot_TX.LogType.FATAL_LOG && (type & GlobalVariable.gFlag) == 0))
+                    if (!GlobalVariable.gInit || (type != LogType.FATAL_LOG && (type & GlobalVariable.gFlag) == 0))
                     {
                         return;
                     }
@@ -261,31 +238,5 @@ namespace Mascot_TX
                 GlobalVariable.gLogStream = null;
             }
         }
-    }
-
-    /// <summary>Level names the app's files use unqualified.</summary>
-    internal static class LOG_LEVEL
-    {
-        public const int ERROR = LogType.ERROR_LOG, WARNING = LogType.WARNING_LOG, INFO = LogType.INFO_LOG, DEBUG = LogType.DEBUG_LOG, VERBOSE = LogType.ALL_LOG;
-    }
-
-    internal static class LogLevel
-    {
-        public const int Error = LogType.ERROR_LOG, Debug = LogType.DEBUG_LOG;
-    }
-
-    internal static class Level
-    {
-        public const int Error = LogType.ERROR_LOG, Debug = LogType.DEBUG_LOG;
-    }
-
-    internal static class LoggerType
-    {
-        public const int Error = LogType.ERROR_LOG, UnknownArguments = LogType.WARNING_LOG;
-    }
-
-    internal partial class LogType
-    {
-        public const int Error = ERROR_LOG, Warning = WARNING_LOG;
     }
 }

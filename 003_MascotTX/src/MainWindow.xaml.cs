@@ -152,7 +152,7 @@ namespace Mascot_TX
                     }
                     else
                     {
-                        Logger.WriteLog((int)Logger.LogLevel.Debug, "ACNotify dllCheck fail");
+                        Logger.WriteLog(LogType.DEBUG_LOG, "ACNotify dllCheck fail");
                     }
                 }
                 else
@@ -167,7 +167,7 @@ namespace Mascot_TX
                 }
                 else
                 {
-                    Logger.WriteLog((int)Logger.LogLevel.Debug, "Init fullscreenchangedNotifyHelper fail");
+                    Logger.WriteLog(LogType.DEBUG_LOG, "Init fullscreenchangedNotifyHelper fail");
                 }
 
                 if (RightClickMenu == null)
@@ -260,7 +260,7 @@ namespace Mascot_TX
         /// </summary>
         private async void Window_Closing(object sender, CancelEventArgs e)
         {
-            Logger.WriteLog((int)Logger.LogLevel.Trace, "Start");
+            Logger.WriteLog(LogType.TRACE_LOG, "Start");
             try
             {
                 e.Cancel = true;
@@ -276,7 +276,7 @@ namespace Mascot_TX
                     {
                         if (!dataContext.isSimpleModeBeforeDisplayOff.Value)
                         {
-                            Logger.WriteLog((int)Logger.LogLevel.Trace, "!isSimpleModeBeforeDisplayOff => Set the isSimpleMode to false");
+                            Logger.WriteLog(LogType.TRACE_LOG, "!isSimpleModeBeforeDisplayOff => Set the isSimpleMode to false");
                             dataContext.appConfig.isSimpleMode = false;
                         }
                     }
@@ -291,13 +291,13 @@ namespace Mascot_TX
 
                 // Config is saved before the view model and helpers are torn down, so the saved
                 // values still come from live objects.
-                Logger.WriteLog((int)Logger.LogLevel.Trace, "dataContext.Uninitialize");
+                Logger.WriteLog(LogType.TRACE_LOG, "dataContext.Uninitialize");
                 dataContext.Uninitialize();
 
-                Logger.WriteLog((int)Logger.LogLevel.Trace, "powerNotifyHelper.Uninitialize");
+                Logger.WriteLog(LogType.TRACE_LOG, "powerNotifyHelper.Uninitialize");
                 powerNotifyHelper.Uninitialize();
 
-                Logger.WriteLog((int)Logger.LogLevel.Trace, "myNotifyIconHelper.Uninitialize");
+                Logger.WriteLog(LogType.TRACE_LOG, "myNotifyIconHelper.Uninitialize");
                 myNotifyIconHelper.Dispose();
 
                 if (dataContext.isPlayCloseAnimation)
@@ -309,22 +309,22 @@ namespace Mascot_TX
                 // last entry this process writes.
                 if (dataContext.isRestartMascot)
                 {
-                    Logger.WriteLog((int)Logger.LogLevel.Trace, string.Format("Path of the exe : {0}", AppInfo.BaseExe));
+                    Logger.WriteLog(LogType.TRACE_LOG, string.Format("Path of the exe : {0}", AppInfo.BaseExe));
 
-                    Logger.WriteLog((int)Logger.LogLevel.Info, "----------------------------Log End----------------------------");
+                    Logger.WriteLog(LogType.INFO_LOG, "----------------------------Log End----------------------------");
                     Logger.close();
 
                     Process.Start(new ProcessStartInfo(AppInfo.BaseExe, AppInfo.Command_duplicate) { UseShellExecute = true });
                 }
                 else
                 {
-                    Logger.WriteLog((int)Logger.LogLevel.Info, "----------------------------Log End----------------------------");
+                    Logger.WriteLog(LogType.INFO_LOG, "----------------------------Log End----------------------------");
                     Logger.close();
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
             finally
             {
@@ -332,7 +332,7 @@ namespace Mascot_TX
                 Environment.Exit(0);
             }
 
-            Logger.WriteLog((int)Logger.LogLevel.Trace, "End");
+            Logger.WriteLog(LogType.TRACE_LOG, "End");
         }
 
         private void Window_Deactivated(object sender, EventArgs e)
@@ -345,21 +345,21 @@ namespace Mascot_TX
                 {
                     if (((int)WinApiHelper.GetWindowLong(new WindowInteropHelper(Application.Current.MainWindow).Handle, WinApiHelper.GWL_EXSTYLE) & (int)WinApiHelper.SetWindowLong_Flag.WS_EX_TOPMOST) != 0)
                     {
-                        Logger.WriteLog((int)Logger.LogLevel.Trace, "isTopmost");
+                        Logger.WriteLog(LogType.TRACE_LOG, "isTopmost");
                     }
                     else
                     {
-                        Logger.WriteLog((int)Logger.LogLevel.Trace, "Not Topmost");
+                        Logger.WriteLog(LogType.TRACE_LOG, "Not Topmost");
                     }
                 }
 
                 dataContext.UpdateAppTopmost();
 
-                Logger.WriteLog((int)Logger.LogLevel.Trace, "Update the state of the Topmost : {0}", dataContext.isTopmost);
+                Logger.WriteLog(LogType.TRACE_LOG, "Update the state of the Topmost : {0}", dataContext.isTopmost);
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -380,7 +380,7 @@ namespace Mascot_TX
             try
             {
                 var item = sender as MenuItem;
-                Logger.WriteLog((int)Logger.LogLevel.Verbose, "{0} clicked.", item.Name);
+                Logger.WriteLog(LogType.VERBOSE_LOG, "{0} clicked.", item.Name);
 
                 //set main window to foreground after menu item click
                 if (item.StaysOpenOnClick == false)
@@ -503,7 +503,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -571,7 +571,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -590,7 +590,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -613,7 +613,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -632,7 +632,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -648,7 +648,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -660,7 +660,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -716,7 +716,7 @@ namespace Mascot_TX
 
                     AnimationTag_Action newAction = AnimationTag_Action.none;
 
-                    Logger.WriteLog((int)Logger.LogLevel.Trace, "Current Animation : {0}", currentAction.ToString());
+                    Logger.WriteLog(LogType.TRACE_LOG, "Current Animation : {0}", currentAction.ToString());
 
                     // Walking left, the right side of the centre is behind the mascot. A cursor
                     // behind it only triggers in the middle band. A cursor ahead of it or at the
@@ -774,7 +774,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -821,7 +821,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -847,7 +847,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -867,7 +867,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1011,7 +1011,7 @@ namespace Mascot_TX
                     }
                     if (dataContext.isWalkAround && dataContext.AnimationLibraryHandler.CurrentAnimationType == AnimationTag_CurrentPosture.WalkAround)
                     {
-                        Logger.WriteLog((int)Logger.LogLevel.Trace, "Stop walk around. (Set to stand)");
+                        Logger.WriteLog(LogType.TRACE_LOG, "Stop walk around. (Set to stand)");
                         dataContext.ChangeCurrentAnimationType(AnimationTag_CurrentPosture.Stand);
                     }
                 }
@@ -1151,7 +1151,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1176,7 +1176,7 @@ namespace Mascot_TX
                     PositionBeforeMoved = new Point(this.Left, this.Top);
                     if (dataContext.isWalkAround && dataContext.AnimationLibraryHandler.CurrentAnimationType == AnimationTag_CurrentPosture.WalkAround)
                     {
-                        Logger.WriteLog((int)Logger.LogLevel.Trace, "Stop walk around");
+                        Logger.WriteLog(LogType.TRACE_LOG, "Stop walk around");
                         dataContext.ChangeCurrentAnimationType(AnimationTag_CurrentPosture.Stand);
                     }
 
@@ -1190,7 +1190,7 @@ namespace Mascot_TX
                     // the window have crossed onto another monitor.
                     if (PositionBeforeMoved != newPoint)
                     {
-                        Logger.WriteLog((int)Logger.LogLevel.Trace, "Window moved from : {0} to {1}", PositionBeforeMoved, newPoint);
+                        Logger.WriteLog(LogType.TRACE_LOG, "Window moved from : {0} to {1}", PositionBeforeMoved, newPoint);
                         this.UpdateCurrentScreen();
                     }
                 }
@@ -1213,14 +1213,14 @@ namespace Mascot_TX
                     }
                     else
                     {
-                        Logger.WriteLog((int)Logger.LogLevel.Trace, "isMouseDoubleClicking : {0}, isProcessing_SimpleMode_Info : {1}, lastMouseUpTask status : {2}",
+                        Logger.WriteLog(LogType.TRACE_LOG, "isMouseDoubleClicking : {0}, isProcessing_SimpleMode_Info : {1}, lastMouseUpTask status : {2}",
                             dataContext.isMouseDoubleClicking, dataContext.isProcessing_SimpleMode_Info, lastMouseUpTask == null ? "null" : lastMouseUpTask.Status.ToString());
                     }
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1232,7 +1232,7 @@ namespace Mascot_TX
                 e.Handled = true;
                 if (e.ChangedButton == MouseButton.Left)
                 {
-                    Logger.WriteLog((int)Logger.LogLevel.Trace, "Double Click Left");
+                    Logger.WriteLog(LogType.TRACE_LOG, "Double Click Left");
                     if (dataContext.isMinimized)
                     {
                         dataContext.SimpleModeOnOff(false, true, true);
@@ -1245,7 +1245,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1257,7 +1257,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1275,7 +1275,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1333,13 +1333,13 @@ namespace Mascot_TX
                     }
                     else
                     {
-                        Logger.WriteLog((int)Logger.LogLevel.Trace, "Position moved. Point : {0}", PositionBeforeMoved);
+                        Logger.WriteLog(LogType.TRACE_LOG, "Position moved. Point : {0}", PositionBeforeMoved);
                     }
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1393,7 +1393,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
 
         }
@@ -1419,7 +1419,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1468,7 +1468,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1502,7 +1502,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1515,7 +1515,7 @@ namespace Mascot_TX
             {
                 if (Update.IsUpdating())
                 {
-                    Logger.WriteLog((int)Logger.LogLevel.Info, "Is Updating Now");
+                    Logger.WriteLog(LogType.INFO_LOG, "Is Updating Now");
                 }
                 else
                 {
@@ -1524,7 +1524,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1532,7 +1532,7 @@ namespace Mascot_TX
         {
             try
             {
-                Logger.WriteLog((int)Logger.LogLevel.Info, "Available Update Packages: [{0}]", string.Join(", ", packages));
+                Logger.WriteLog(LogType.INFO_LOG, "Available Update Packages: [{0}]", string.Join(", ", packages));
 
                 // An empty package list means up to date, and the message box is shown through the
                 // dispatcher.
@@ -1555,7 +1555,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -1566,7 +1566,7 @@ namespace Mascot_TX
                 // Logs only at multiples of ten: 0, 10, … 100.
                 if (progress % 10 == 0)
                 {
-                    Logger.WriteLog((int)Logger.LogLevel.Info, "Download Progress Changed: {0}%", progress);
+                    Logger.WriteLog(LogType.INFO_LOG, "Download Progress Changed: {0}%", progress);
                 }
 
                 // At 100 the tooltip goes back to the app name. Any other value shows the
@@ -1583,20 +1583,20 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
 
         private void BeforePackageUpdating()
         {
-            Logger.WriteLog((int)Logger.LogLevel.Info, "Ready To Invoke Update Packages");
+            Logger.WriteLog(LogType.INFO_LOG, "Ready To Invoke Update Packages");
         }
 
         private void AfterPackageUpdating(bool result)
         {
             try
             {
-                Logger.WriteLog((int)Logger.LogLevel.Info, "Invoke Update Packages Result: {0}", result);
+                Logger.WriteLog(LogType.INFO_LOG, "Invoke Update Packages Result: {0}", result);
 
                 // Only a failure shows a dialog, created on the UI thread. Success just logs.
                 if (!result)
@@ -1611,7 +1611,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog((int)Logger.LogLevel.Debug, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.DEBUG_LOG, "Error : {0}", ex.ToString());
             }
         }
     }

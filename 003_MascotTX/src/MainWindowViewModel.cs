@@ -501,7 +501,7 @@ namespace Mascot_TX
         {
             try
             {
-                Logger.WriteLog((int)Logger.LogLevel.Info, "Left : {0}, Top : {1}, Width : {2}, Height : {3}, Scale : {4}, Screen : {5}, Dpi : {6}, Visible : {7}, Topmost : {8}, Minimized : {9}",
+                Logger.WriteLog(LogType.INFO_LOG, "Left : {0}, Top : {1}, Width : {2}, Height : {3}, Scale : {4}, Screen : {5}, Dpi : {6}, Visible : {7}, Topmost : {8}, Minimized : {9}",
                     Windows_Left, Windows_Top, Windows_Width, Windows_Height, Scale, currentScreen.screen.DeviceName, currentScreen.mDpiScale.DpiScaleX,
                     MainWindow.tempWindow.IsVisible, isTopmost, isMinimized);
                 if (isSaveConfig)
@@ -567,7 +567,7 @@ namespace Mascot_TX
 
                 if (isOn && !SupportedModeHelper.isSupport_SimpleMode)
                 {
-                    Logger.WriteLog((int)Logger.LogLevel.Info, "Simple mode is not supported");
+                    Logger.WriteLog(LogType.INFO_LOG, "Simple mode is not supported");
                     isMinimized = false;
                     isOn = false;
                 }
@@ -818,7 +818,7 @@ namespace Mascot_TX
             }
             else
             {
-                Logger.WriteLog((int)Logger.LogLevel.Trace, "Skip the animation : {0}", item.Action);
+                Logger.WriteLog(LogType.TRACE_LOG, "Skip the animation : {0}", item.Action);
             }
         }
 
@@ -1149,7 +1149,7 @@ namespace Mascot_TX
         /// </summary>
         public void ACNotifyEvent(object sender, ACNotify.ACNotifyEventArgs e)
         {
-            Logger.WriteLog((int)Logger.LogLevel.Trace, "ACNotify event");
+            Logger.WriteLog(LogType.TRACE_LOG, "ACNotify event");
         }
 
         /// <summary>
@@ -1160,7 +1160,7 @@ namespace Mascot_TX
         {
             RunOnUI(() =>
             {
-                Logger.WriteLog((int)Logger.LogLevel.Trace, "Display state : {0}", e.Data);
+                Logger.WriteLog(LogType.TRACE_LOG, "Display state : {0}", e.Data);
                 if (e.Data == 0)
                 {
                     isPlayCloseAnimation = false;

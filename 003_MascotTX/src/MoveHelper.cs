@@ -97,7 +97,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -119,7 +119,7 @@ namespace Mascot_TX
                     // A mismatch is only logged. The tick still moves by currentMoveParameters.
                     if (!MoveParameterCheck(animation, currentMoveParameters))
                     {
-                        Logger.WriteLog(LogLevel.Error, "Error : Wrong move direction. Current animation {0}, move direction : {1}, X : {2}, Y : {3}",
+                        Logger.WriteLog(LogType.ERROR_LOG, "Error : Wrong move direction. Current animation {0}, move direction : {1}, X : {2}, Y : {3}",
                             animation, currentMoveParameters.MoveDirection, currentMoveParameters.Left, currentMoveParameters.Top);
                     }
 
@@ -231,7 +231,7 @@ namespace Mascot_TX
 
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -250,7 +250,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -268,7 +268,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -284,7 +284,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -363,7 +363,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -407,7 +407,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -456,7 +456,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return animation_Direction;
@@ -480,7 +480,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return WalkingDirectionAnimationTag;
         }
@@ -527,7 +527,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return filteredList;
         }
@@ -549,14 +549,14 @@ namespace Mascot_TX
                 moveParameters = GetTarget(moveParameters);
                 if (RegistryHelper.isDebugMode)
                 {
-                    Logger.WriteLog(LogLevel.Debug, "Direction:{0}, Distance_X:{1}, Distance_Y:{2}, TargetPoint X:{3}, TargetPoint Y:{4}",
+                    Logger.WriteLog(LogType.DEBUG_LOG, "Direction:{0}, Distance_X:{1}, Distance_Y:{2}, TargetPoint X:{3}, TargetPoint Y:{4}",
                     moveParameters.MoveDirection.ToString(),
                     moveParameters.Distance_X, moveParameters.Distance_Y, moveParameters.TargetPoint.X, moveParameters.TargetPoint.Y);
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return moveParameters;
         }
@@ -591,7 +591,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return result;
         }
@@ -622,7 +622,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return result;
         }
@@ -679,7 +679,7 @@ namespace Mascot_TX
                         maxRatio = GetVectorMaxRatio(baseDirectionVector, (sourcePoint - new Point(activitySpace.Left, sourcePoint.Y)).Length, (sourcePoint - new Point(sourcePoint.X, activitySpace.Top)).Length);
                         break;
                     default:
-                        Logger.WriteLog(LogLevel.Error, "Invalid AnimationTag_Action : {0}, use the default maxRatio :{1}", moveParameters.MoveDirection.ToString(), maxRatio);
+                        Logger.WriteLog(LogType.ERROR_LOG, "Invalid AnimationTag_Action : {0}, use the default maxRatio :{1}", moveParameters.MoveDirection.ToString(), maxRatio);
                         break;
                 }
                 //以上為計算本次轉換系數的正負無限射線交集上下界，由bound為正負無限集合(十字座標系)建立，可配合thickness改動可活動區域
@@ -687,7 +687,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return targetPoint;
         }
@@ -714,7 +714,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return result;
         }
@@ -765,7 +765,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return targetPoint;
         }
@@ -787,7 +787,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return baseValue;
         }
@@ -816,13 +816,13 @@ namespace Mascot_TX
                 }
                 else if (currentMoveParameters.MoveDirection.ToString().Contains(currentAnimation.ToString()) || currentAnimation.ToString().Contains(currentMoveParameters.MoveDirection.ToString()))
                 {
-                    Logger.WriteLog(LogLevel.Debug, "Current animation {0}, move direction : {1}. Name Contain each other. return true", currentAnimation, currentMoveParameters.MoveDirection);
+                    Logger.WriteLog(LogType.DEBUG_LOG, "Current animation {0}, move direction : {1}. Name Contain each other. return true", currentAnimation, currentMoveParameters.MoveDirection);
                     result = true;
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevel.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return result;
         }

@@ -133,7 +133,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -161,13 +161,13 @@ namespace Mascot_TX
                 }
                 else
                 {
-                    Logger.WriteLog(Logger.LogLevel.ERROR, "Wrong AnimationTag_Action : {0}", directionAnimtion.ToString());
+                    Logger.WriteLog(LogType.ERROR_LOG, "Wrong AnimationTag_Action : {0}", directionAnimtion.ToString());
                 }
 
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 

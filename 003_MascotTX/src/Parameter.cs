@@ -271,7 +271,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogType.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -290,7 +290,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogType.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -322,7 +322,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogType.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -349,7 +349,7 @@ namespace Mascot_TX
                 }
                 else
                 {
-                    Logger.WriteLog(Logger.LogType.Error, "Error : Wrong AnimationPar type {0}", AnimationPar.GetType().ToString());
+                    Logger.WriteLog(LogType.ERROR_LOG, "Error : Wrong AnimationPar type {0}", AnimationPar.GetType().ToString());
                 }
                     
                 // Only a single key gets the frame range and text setting. Keys in a list get
@@ -374,12 +374,12 @@ namespace Mascot_TX
                 }
                 else
                 {
-                    Logger.WriteLog(Logger.LogType.Error, "Error : Wrong keyList type {0}", keyList.GetType().ToString());
+                    Logger.WriteLog(LogType.ERROR_LOG, "Error : Wrong keyList type {0}", keyList.GetType().ToString());
                 }
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogType.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return result;

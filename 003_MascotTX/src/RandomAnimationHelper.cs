@@ -151,7 +151,7 @@ namespace Mascot_TX
             ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, interval, 0);
             ChangeAnimationTypeTimer.Tick += ChangeAnimationType_Tick;
             Logger.WriteLog(
-                LOG_LEVEL.DEBUG, "ChangeAnimationType_Tick, Next time : {0}, TimeSpan : {1}",
+                LogType.DEBUG_LOG, "ChangeAnimationType_Tick, Next time : {0}, TimeSpan : {1}",
                 DateTime.Now.Add(ChangeAnimationTypeTimer.Interval),
                 ChangeAnimationTypeTimer.Interval);
         }
@@ -168,7 +168,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -193,7 +193,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -233,7 +233,7 @@ namespace Mascot_TX
                 int interval = MathExtension.GetRandomValue(randomMin, randomMax);
                 ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, interval, 0);
                 Logger.WriteLog(
-                    LOG_LEVEL.DEBUG, "Next time : {0}, TimeSpan : {1}",
+                    LogType.DEBUG_LOG, "Next time : {0}, TimeSpan : {1}",
                     DateTime.Now.Add(ChangeAnimationTypeTimer.Interval),
                     ChangeAnimationTypeTimer.Interval);
 
@@ -244,7 +244,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -258,7 +258,7 @@ namespace Mascot_TX
             {
                 if (changeAnimationInterval != newValue)
                 {
-                    Logger.WriteLog(LOG_LEVEL.DEBUG, "Old interval : {0} (min), New interval : {1} (min)",
+                    Logger.WriteLog(LogType.DEBUG_LOG, "Old interval : {0} (min), New interval : {1} (min)",
                         changeAnimationInterval, newValue);
 
                     int interval = MathExtension.GetRandomValue(randomMin, randomMax);
@@ -266,7 +266,7 @@ namespace Mascot_TX
 
                     // 重新設定Timer
                     ChangeAnimationTypeTimer.Interval = new TimeSpan(0, 0, changeAnimationInterval, interval, 0);
-                    Logger.WriteLog(LOG_LEVEL.DEBUG, "Next time : {0}, TimeSpan : {1}",
+                    Logger.WriteLog(LogType.DEBUG_LOG, "Next time : {0}, TimeSpan : {1}",
                         DateTime.Now.Add(ChangeAnimationTypeTimer.Interval),
                         ChangeAnimationTypeTimer.Interval);
                 }
@@ -275,7 +275,7 @@ namespace Mascot_TX
             {
                 // Falls back to the same 5 minutes as changeAnimationInterval_Default.
                 changeAnimationInterval = 5;
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -371,7 +371,7 @@ namespace Mascot_TX
                     else
                     {
                         // An unknown posture yields the empty list.
-                        Logger.log_error("Error : Wrong AnimationTag_CurrentPosture : " + listType.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                        Logger.log_error("Error : Wrong AnimationTag_CurrentPosture : " + listType.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
                     }
                 }
                 else
@@ -381,7 +381,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return resultList;
         }
@@ -401,7 +401,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return allWeights;
         }
@@ -442,7 +442,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
             return result;
         }
@@ -468,7 +468,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -527,7 +527,7 @@ namespace Mascot_TX
                 }
                 else
                 {
-                    Logger.log_error("Error : Wrong AnimationTag_CurrentPosture : " + listType.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                    Logger.log_error("Error : Wrong AnimationTag_CurrentPosture : " + listType.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
                 }
 
                 // 讀取自定義姿態
@@ -618,7 +618,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return result;

@@ -56,7 +56,7 @@ namespace Mascot_TX
             }
             catch(Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
             }
         }
 
@@ -76,7 +76,7 @@ namespace Mascot_TX
             }
             catch(Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
             }
 
             return null;
@@ -109,7 +109,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                 return false;
             }
             return true;
@@ -139,7 +139,7 @@ namespace Mascot_TX
             }
             catch(Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
             }
             return false;
         }
@@ -174,7 +174,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
                 return false;
             }
         }
@@ -206,7 +206,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
                 return false;
             }
             return isSet;
@@ -233,7 +233,7 @@ namespace Mascot_TX
             }
             catch(Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
             }
         }
 
@@ -245,7 +245,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
             }
         }
         public static void SetLogLevel()
@@ -256,7 +256,7 @@ namespace Mascot_TX
                 // Logger.enable afterwards, so it has the last word.
                 if (isDebugMode)
                 {
-                    Logger.enable(LOG_LEVEL.DEBUG);
+                    Logger.enable(LogType.DEBUG_LOG);
                 }
 
                 string logLevel = (string)Get(AppInfo.ProgramRegSubKey, RegistryHive.LocalMachine, "LogLevel");
@@ -269,27 +269,27 @@ namespace Mascot_TX
                     switch (logLevel.ToLower())
                     {
                         case "verbose":
-                            Logger.enable(LOG_LEVEL.VERBOSE);
+                            Logger.enable(LogType.ALL_LOG);
                             break;
                         case "info":
-                            Logger.enable(LOG_LEVEL.INFO);
+                            Logger.enable(LogType.INFO_LOG);
                             break;
                         case "debug":
-                            Logger.enable(LOG_LEVEL.DEBUG);
+                            Logger.enable(LogType.DEBUG_LOG);
                             break;
                         default:
-                            Logger.enable(LOG_LEVEL.WARNING);
+                            Logger.enable(LogType.WARNING_LOG);
                             break;
                     }
                 }
                 else
                 {
-                    Logger.enable(LOG_LEVEL.WARNING);
+                    Logger.enable(LogType.WARNING_LOG);
                 }
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
             }
         }
 
@@ -308,7 +308,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
             }
             return null;
         }
@@ -335,7 +335,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LOG_LEVEL.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return result;

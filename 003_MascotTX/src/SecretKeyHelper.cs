@@ -117,7 +117,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
             }
             return isTimeReset;
         }
@@ -138,7 +138,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.log_error("Error : " + ex.ToString(), LOG_LEVEL.ERROR, MethodBase.GetCurrentMethod());
+                Logger.log_error("Error : " + ex.ToString(), LogType.ERROR_LOG, MethodBase.GetCurrentMethod());
             }
         }
 

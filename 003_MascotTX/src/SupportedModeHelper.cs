@@ -91,7 +91,7 @@ namespace Mascot_TX
                 // Only path building can throw here, because DllCheck handles its own errors. On
                 // failure the flag reads false and stays uncached, so the next property read tries
                 // again.
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
                 _isSupport_SimpleMode = false;
                 _isSupport_SimpleMode_isInit = false;
             }
@@ -127,7 +127,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
                 _isSupport_SimpleMode_Info = false;
                 _isSupport_SimpleMode_Info_isInit = false;
             }
@@ -169,7 +169,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
                 _isSupport_WalkAround = false;
                 _isSupport_WalkAround_isInit = false;
             }
@@ -207,7 +207,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
                 _isSupport_LongPress = false;
                 _isSupport_LongPress_isInit = false;
             }
@@ -247,7 +247,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
                 _isSupport_WalkAroundInteractive = false;
                 _isSupport_WalkAroundInteractive_isInit = false;
             }
@@ -289,7 +289,7 @@ namespace Mascot_TX
             catch (System.Exception ex)
             {
                 // Any exception during the checks counts as unsupported.
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
                 result = false;
             }
 

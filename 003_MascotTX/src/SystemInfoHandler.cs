@@ -69,7 +69,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -99,7 +99,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -175,7 +175,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -192,7 +192,7 @@ namespace Mascot_TX
             {
                 if (infoType == SystemInfoHelper.SystemInfoType.None)
                 {
-                    Logger.WriteLog(Logger.LogLevel.ERROR, "Wrong SystemInfoType : {0}", infoType.ToString());
+                    Logger.WriteLog(LogType.ERROR_LOG, "Wrong SystemInfoType : {0}", infoType.ToString());
                     return false;
                 }
 
@@ -282,7 +282,7 @@ namespace Mascot_TX
             catch (Exception ex)
             {
                 result = false;
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return result;
@@ -342,7 +342,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return pos;
@@ -370,7 +370,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -408,7 +408,7 @@ namespace Mascot_TX
                             Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
                                 new Action(() =>
                                 {
-                                    Logger.WriteLog(Logger.LogLevel.DEBUG, "Hide the subwindow : {0}", window.InfoType.ToString());
+                                    Logger.WriteLog(LogType.DEBUG_LOG, "Hide the subwindow : {0}", window.InfoType.ToString());
                                     window.SetHide(false);
                                 }
                             ));
@@ -435,7 +435,7 @@ namespace Mascot_TX
                         {
                             if (config_isVisible && !window.IsVisible)
                             {
-                                Logger.WriteLog(Logger.LogLevel.DEBUG, "Show the subwindow : {0}", window.InfoType.ToString());
+                                Logger.WriteLog(LogType.DEBUG_LOG, "Show the subwindow : {0}", window.InfoType.ToString());
                                 window.SetShow(false);
                             }
                         }
@@ -445,7 +445,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -456,7 +456,7 @@ namespace Mascot_TX
                 //若輸入的值是false，代表要顯示視窗。但isShowSystemStatus如果也是false就跳掉
                 if(!isHideAll && !MainWindowViewModel.MainWindowViewModelHelper.isShowSystemStatus)
                 {
-                    Logger.WriteLog(Logger.LogLevel.DEBUG, "Skip. isShowSystemStatus : {0}", MainWindowViewModel.MainWindowViewModelHelper.isShowSystemStatus);
+                    Logger.WriteLog(LogType.DEBUG_LOG, "Skip. isShowSystemStatus : {0}", MainWindowViewModel.MainWindowViewModelHelper.isShowSystemStatus);
                     return;
                 }
 
@@ -471,7 +471,7 @@ namespace Mascot_TX
                             Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
                                 new Action(() =>
                                 {
-                                    Logger.WriteLog(Logger.LogLevel.DEBUG, "Hide the subwindow : {0}", window.InfoType.ToString());
+                                    Logger.WriteLog(LogType.DEBUG_LOG, "Hide the subwindow : {0}", window.InfoType.ToString());
                                     window.SetHide(false);
                                 }
                             ));
@@ -496,7 +496,7 @@ namespace Mascot_TX
                             {
                                 if (config_isVisible && !window.IsVisible)
                                 {
-                                    Logger.WriteLog(Logger.LogLevel.DEBUG, "Show the subwindow : {0}", window.InfoType.ToString());
+                                    Logger.WriteLog(LogType.DEBUG_LOG, "Show the subwindow : {0}", window.InfoType.ToString());
                                     window.SetShow(false);
                                 }
                             }
@@ -506,7 +506,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 

@@ -52,7 +52,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
             }
         }
 
@@ -84,7 +84,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
             }
         }
 
@@ -126,7 +126,7 @@ namespace Mascot_TX
             catch (System.Exception ex)
             {
                 result = -1;
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
             }
 
             return result;
@@ -145,7 +145,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
             }
             return usage;
         }
@@ -173,13 +173,13 @@ namespace Mascot_TX
                         DiskTime = item.diskCounter_DiskTime.NextValue()
                     };
                     DiskUsagelist.Add(diskUsage);
-                    Logger.WriteLog(Logger.LogLevel.Trace, "Disk {0}, Read: {1}, Write:{2}, Time:{3}", diskUsage.Name, diskUsage.Read, diskUsage.Write, diskUsage.DiskTime);
+                    Logger.WriteLog(LogType.TRACE_LOG, "Disk {0}, Read: {1}, Write:{2}, Time:{3}", diskUsage.Name, diskUsage.Read, diskUsage.Write, diskUsage.DiskTime);
                 }
             }
             catch (System.Exception ex)
             {
                 // An error part way through returns the disks sampled so far.
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
             }
             return DiskUsagelist;
         }
@@ -212,7 +212,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
             }
         }
         public List<DriveInfo> GetDiskData()
@@ -225,7 +225,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
             }
             return list;
         }
@@ -249,12 +249,12 @@ namespace Mascot_TX
                         Bandwidth = item.NetworkBandwidth.NextValue() / 1024
                     };
                     NetworkUsagelist.Add(networkUsage);
-                    Logger.WriteLog(Logger.LogLevel.Trace, "Network {0}, Upload: {1}, Download:{2}", networkUsage.Name, networkUsage.Upload, networkUsage.Download);
+                    Logger.WriteLog(LogType.TRACE_LOG, "Network {0}, Upload: {1}, Download:{2}", networkUsage.Name, networkUsage.Upload, networkUsage.Download);
                 }
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
             }
             return NetworkUsagelist;
         }
@@ -288,7 +288,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
             }
         }
 
@@ -326,7 +326,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
             }
 
             return result;
@@ -352,7 +352,7 @@ namespace Mascot_TX
             }
             catch (System.Exception ex)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
             }
             return result;
         }
@@ -470,7 +470,7 @@ namespace Mascot_TX
                 }
                 catch (System.Exception ex)
                 {
-                    Logger.WriteLog(Logger.LogLevel.Error, $"Error : {ex}");
+                    Logger.WriteLog(LogType.ERROR_LOG, $"Error : {ex}");
                 }
 
                 return i;

@@ -69,7 +69,7 @@ namespace Mascot_TX
             }
             catch (Exception except)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", except.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", except.ToString());
             }
         }
 
@@ -163,7 +163,7 @@ namespace Mascot_TX
             }
             catch (Exception except)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", except.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", except.ToString());
             }
         }
 
@@ -191,7 +191,7 @@ namespace Mascot_TX
             }
             catch (Exception except)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", except.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", except.ToString());
             }
         }
 
@@ -225,7 +225,7 @@ namespace Mascot_TX
             }
             catch (Exception except)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", except.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", except.ToString());
             }
         }
 
@@ -251,7 +251,7 @@ namespace Mascot_TX
             }
             catch (Exception except)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", except.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", except.ToString());
             }
         }
 
@@ -270,7 +270,7 @@ namespace Mascot_TX
                 /// If DoubleClick with mouse right button
                 if (e.ChangedButton == MouseButton.Right)
                 {
-                    Logger.WriteLog(Logger.LogLevel.Status, "Double Click Right");
+                    Logger.WriteLog(LogType.TRACE_LOG, "Double Click Right");
 
                     /// Hide the subwindow
                     SetHide(true);
@@ -278,7 +278,7 @@ namespace Mascot_TX
             }
             catch (Exception except)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", except.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", except.ToString());
             }
         }
 
@@ -313,7 +313,7 @@ namespace Mascot_TX
                             }
                             else
                             {
-                                Logger.WriteLog(Logger.LogLevel.Error, "Error : Wrong input data type : {0}", data.GetType());
+                                Logger.WriteLog(LogType.ERROR_LOG, "Error : Wrong input data type : {0}", data.GetType());
                             }
                         }
                         break;
@@ -341,7 +341,7 @@ namespace Mascot_TX
                             }
                             else
                             {
-                                Logger.WriteLog(Logger.LogLevel.Error, "Error : Wrong input data type : {0}", data.GetType());
+                                Logger.WriteLog(LogType.ERROR_LOG, "Error : Wrong input data type : {0}", data.GetType());
                             }
                         }
                         break;
@@ -417,7 +417,7 @@ namespace Mascot_TX
                             }
                             else
                             {
-                                Logger.WriteLog(Logger.LogLevel.Error, "Error : Wrong input data type : {0}", data.GetType());
+                                Logger.WriteLog(LogType.ERROR_LOG, "Error : Wrong input data type : {0}", data.GetType());
                             }
                         }
                         break;
@@ -468,7 +468,7 @@ namespace Mascot_TX
                             }
                             else
                             {
-                                Logger.WriteLog(Logger.LogLevel.Error, "Error : Wrong input data type : {0}", data.GetType());
+                                Logger.WriteLog(LogType.ERROR_LOG, "Error : Wrong input data type : {0}", data.GetType());
                             }
 
                         }
@@ -478,7 +478,7 @@ namespace Mascot_TX
             catch (Exception e)
             {
                 bRet = false;
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
 
             return bRet;
@@ -574,7 +574,7 @@ namespace Mascot_TX
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -657,14 +657,14 @@ namespace Mascot_TX
                         {
                             // Values outside the known types are logged, and the layout is left as
                             // it was.
-                            Logger.WriteLog(Logger.LogLevel.Error, "Error InfoType : {0}", InfoType.ToString());
+                            Logger.WriteLog(LogType.ERROR_LOG, "Error InfoType : {0}", InfoType.ToString());
                         }
                         break;
                 }
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -686,7 +686,7 @@ namespace Mascot_TX
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -716,7 +716,7 @@ namespace Mascot_TX
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -738,7 +738,7 @@ namespace Mascot_TX
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -760,7 +760,7 @@ namespace Mascot_TX
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
@@ -785,7 +785,7 @@ namespace Mascot_TX
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
     }
@@ -852,12 +852,12 @@ namespace Mascot_TX
                 }
                 else
                 {
-                    Logger.WriteLog(Logger.LogLevel.Error, "Error SystemInfoType : {0}, par : {1}", infoType.ToString(), uiLocation);
+                    Logger.WriteLog(LogType.ERROR_LOG, "Error SystemInfoType : {0}, par : {1}", infoType.ToString(), uiLocation);
                 }
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
 
             return retVis;

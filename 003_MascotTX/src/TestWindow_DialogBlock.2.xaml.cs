@@ -16,7 +16,7 @@ namespace Mascot_TX {
             try {
                 this.DragMove();
             } catch (Exception ex) {
-                Logger.WriteLog(Logger.LogType.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -34,7 +34,7 @@ namespace Mascot_TX {
                             try {
                                 message = TextBox_Message.Text.Replace("{","{{ ");
                             } catch(Exception ex) {
-                                Logger.WriteLog(Logger.LogType.Error, "Error : {0}", ex.ToString());
+                                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
                             }
                         } else {
                             // Each "{" becomes "{{ ", e.g. "a{b" becomes "a{{ b".
@@ -59,7 +59,7 @@ namespace Mascot_TX {
                     }
                 }
             } catch (Exception ex) {
-                Logger.WriteLog(Logger.LogType.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
     }

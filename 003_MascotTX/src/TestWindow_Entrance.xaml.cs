@@ -24,7 +24,7 @@ namespace Mascot_TX {
             try {
                 this.DragMove();
             } catch (Exception ex) {
-                Logger.WriteLog(Logger.LogType.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -69,7 +69,7 @@ namespace Mascot_TX {
                     }
                 }
             } catch (Exception ex) {
-                Logger.WriteLog(Logger.LogType.Error, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 

@@ -50,7 +50,7 @@ namespace Mascot_TX
             }
             catch (Exception except)
             {
-                Logger.WriteLog(Logger.LogLevel.Error, "Error : {0}", except.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", except.ToString());
             }
 
         }

@@ -98,7 +98,7 @@ namespace Mascot_TX
             }
             catch (Exception e)
             {
-                Logger.WriteLog(Logger.LogLevel.ERROR, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 

@@ -59,7 +59,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -118,7 +118,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -170,7 +170,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -224,7 +224,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -267,7 +267,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -290,7 +290,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -323,7 +323,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -359,7 +359,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -432,7 +432,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -461,7 +461,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -495,7 +495,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
 
             return delay;
@@ -533,7 +533,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
 
             return dialogContentItem;
@@ -554,7 +554,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -588,7 +588,7 @@ namespace Mascot_TX
                     (int)comboBox.Items[1] == startNumber && 
                     (int)comboBox.Items[comboBox.Items.Count - 1] == endNumber)
                 {
-                    Logger.WriteLog(Level.Debug, "startNumber : {0}, endNumber : {1}, Items.Count : {2}, last member : {3}",
+                    Logger.WriteLog(LogType.DEBUG_LOG, "startNumber : {0}, endNumber : {1}, Items.Count : {2}, last member : {3}",
                         startNumber, endNumber, comboBox.Items.Count, (int)comboBox.Items[comboBox.Items.Count - 1]);
 
                     return;
@@ -603,7 +603,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
         }
 
@@ -640,7 +640,7 @@ namespace Mascot_TX
             }
             catch (Exception exc)
             {
-                Logger.WriteLog(Level.Error, "Error : {0}", exc.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", exc.ToString());
             }
             return result;
         }

@@ -12,7 +12,7 @@ namespace MascotTX.Tests
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Logger.log_error("before init");
             Assert.Equal(0, Logger.init("t", dir));
-            Logger.enable(LOG_LEVEL.WARNING);
+            Logger.enable(LogType.WARNING_LOG);
             Logger.WriteLog(LogType.WARNING_LOG, "warning {0}", 1);
             Logger.log_info("below the level", "C", "M");
             Logger.close();

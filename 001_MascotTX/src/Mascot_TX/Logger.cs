@@ -2,7 +2,7 @@ using System.IO;
 
 namespace Mascot_TX
 {
-    internal partial class LogType
+    internal class LogType
     {
         public const int ERROR_LOG = 0x01;
         public const int WARNING_LOG = 0x02;
@@ -11,6 +11,7 @@ namespace Mascot_TX
         public const int TRACE_LOG = 0x08;
         public const int DEBUG_LOG = 0x10;
         public const int FATAL_LOG = 0x20;
+        public const int VERBOSE_LOG = 0x40;
 
         public const int ALL_LOG = -1;
     }

@@ -24,7 +24,7 @@ namespace Mascot_TX.ManualUpdate
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogType.Error, "Post With Xml Exception, Url: {0}, Xml: {1}, Reason:\n{2}", reqestUrl, xmlString, ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Post With Xml Exception, Url: {0}, Xml: {1}, Reason:\n{2}", reqestUrl, xmlString, ex.ToString());
             }
 
             return response;
@@ -48,7 +48,7 @@ namespace Mascot_TX.ManualUpdate
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogType.Error, "Download File Exception, Url: {0}, Path: {1}, Reason:\n{2}", fileUrl, filePath, ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Download File Exception, Url: {0}, Path: {1}, Reason:\n{2}", fileUrl, filePath, ex.ToString());
             }
 
             return false;

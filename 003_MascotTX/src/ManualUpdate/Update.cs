@@ -61,7 +61,7 @@ namespace Mascot_TX.ManualUpdate
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogType.Error, "Update Packages Exception, Reason:\n{0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Update Packages Exception, Reason:\n{0}", ex.ToString());
             }
             finally
             {
@@ -127,7 +127,7 @@ namespace Mascot_TX.ManualUpdate
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogType.Error, "Download Packages Exception, Reason:\n{0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Download Packages Exception, Reason:\n{0}", ex.ToString());
             }
 
             return null;
@@ -164,7 +164,7 @@ namespace Mascot_TX.ManualUpdate
                     return true;
                 }
 
-                Logger.WriteLog(LogType.Error, "Verify Package Fail, Package: {0}, File Size: {1}, File Sha256: {2}", package, stream.Length, hash);
+                Logger.WriteLog(LogType.ERROR_LOG, "Verify Package Fail, Package: {0}, File Size: {1}, File Sha256: {2}", package, stream.Length, hash);
             }
 
             return false;
@@ -202,7 +202,7 @@ namespace Mascot_TX.ManualUpdate
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogType.Error, "Run Setup Exception, Reason:\n{0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Run Setup Exception, Reason:\n{0}", ex.ToString());
             }
 
             return false;

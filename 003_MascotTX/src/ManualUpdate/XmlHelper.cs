@@ -55,7 +55,7 @@ namespace Mascot_TX.ManualUpdate
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogType.Error, "Generate XML Fail, Reason:\n{0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Generate XML Fail, Reason:\n{0}", ex.ToString());
             }
 
             return null;
@@ -124,7 +124,7 @@ namespace Mascot_TX.ManualUpdate
                     }
                     catch (Exception ex)
                     {
-                        Logger.WriteLog(LogType.Error, "Parse XML Fail, App ID: {0}, Reason:\n{1}", appId, ex.ToString());
+                        Logger.WriteLog(LogType.ERROR_LOG, "Parse XML Fail, App ID: {0}, Reason:\n{1}", appId, ex.ToString());
                     }
                 }
 
@@ -132,7 +132,7 @@ namespace Mascot_TX.ManualUpdate
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogType.Error, "Parse XML Fail, Reason:\n{0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Parse XML Fail, Reason:\n{0}", ex.ToString());
             }
 
             return null;
