@@ -111,7 +111,7 @@ namespace Mascot_TX
 
                     // Kept as the fallback, used only when the stored font name matches no
                     // installed family.
-                    if (font.Source == "Microsoft JhengHei UI")
+                    if (font.Source == AppInfo.DefaultFontFamily)
                         yahei = font;
                 }
 

@@ -91,7 +91,7 @@ namespace Mascot_TX
             // already find this window.
             tempWindow = this;
             tempMainWindow = this;
-            this.Title = "BRIVERIAMascot";
+            this.Title = AppInfo.AppTitle;
             // Runs before InitializeComponent so the string dictionary is already merged when the
             // XAML looks up its strings.
             LoadMultiLanguage();

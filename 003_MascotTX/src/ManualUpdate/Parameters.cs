@@ -8,8 +8,8 @@ namespace Mascot_TX.ManualUpdate
         internal static readonly string OmahaUrlProd = "https://update.example/service/update2";
         internal static readonly string OmahaUrlTest = "https://update-test.example/service/update2";
 
-        internal static readonly string UpdaterName = new string("TX Mascot".Where(c => !char.IsWhiteSpace(c)).ToArray());
-        internal static readonly string DownloadFolder = Path.Combine(Path.GetTempPath(), string.Format(@"{0} Packages\", "TX Mascot"));
+        internal static readonly string UpdaterName = new string(AppInfo.AppName.Where(c => !char.IsWhiteSpace(c)).ToArray());
+        internal static readonly string DownloadFolder = Path.Combine(Path.GetTempPath(), string.Format(@"{0} Packages\", AppInfo.AppName));
 
         internal static readonly string SetupName = "Setup.exe";
 
