@@ -118,7 +118,7 @@ namespace Mascot_TX
                 string[] args = Environment.GetCommandLineArgs();
                 if (args.Count() >= 2)
                 {
-                    if (args[1].ToString().Equals(AppInfo.Command_ManualUpdate))
+                    if (args[1].Equals(AppInfo.Command_ManualUpdate))
                     {
                         MessageBox.Show(this, FindResource("String_ManualUpdate_Finish").ToString(), FindResource("String_ManualUpdate_DialogTitle").ToString());
                     }
@@ -1253,7 +1253,7 @@ namespace Mascot_TX
         {
             try
             {
-                LeftClickPosition = e.GetPosition((sender as Grid));
+                LeftClickPosition = e.GetPosition(sender as Grid);
             }
             catch (Exception ex)
             {
@@ -1270,7 +1270,7 @@ namespace Mascot_TX
                 if (LeftClickPosition == new Point(0, 0))
                 {
                     //collide with other asset elements.
-                    LeftClickPosition = e.GetPosition((sender as Grid));
+                    LeftClickPosition = e.GetPosition(sender as Grid);
                 }
             }
             catch (Exception ex)
