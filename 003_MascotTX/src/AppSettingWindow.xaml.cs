@@ -101,7 +101,7 @@ namespace Mascot_TX
         {
             try
             {
-                FontFamily yahei = null;
+                FontFamily defaultFont = null;
 
                 foreach (var font in Fonts.SystemFontFamilies)
                 {
@@ -112,11 +112,11 @@ namespace Mascot_TX
                     // Kept as the fallback, used only when the stored font name matches no
                     // installed family.
                     if (font.Source == AppInfo.DefaultFontFamily)
-                        yahei = font;
+                        defaultFont = font;
                 }
 
-                if (ComboBox_FontFamily.SelectedItem == null && yahei != null)
-                    ComboBox_FontFamily.SelectedItem = yahei;
+                if (ComboBox_FontFamily.SelectedItem == null && defaultFont != null)
+                    ComboBox_FontFamily.SelectedItem = defaultFont;
             }
             catch (Exception ex)
             {

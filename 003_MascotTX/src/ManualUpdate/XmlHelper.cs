@@ -98,8 +98,8 @@ namespace Mascot_TX.ManualUpdate
 
                 XmlDocument xmlDocument = new XmlDocument();
                 xmlDocument.LoadXml(xmlString);
-                var listNodeRequest = xmlDocument.SelectNodes(@"/response/app");
-                foreach (XmlNode node in listNodeRequest)
+                var listNodeApp = xmlDocument.SelectNodes(@"/response/app");
+                foreach (XmlNode node in listNodeApp)
                 {
                     string appId = null;
 
