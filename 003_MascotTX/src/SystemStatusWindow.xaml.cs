@@ -589,10 +589,7 @@ namespace Mascot_TX
             {
                 switch (InfoType)
                 {
-                    // Matches the enum's zero value. C# rejects duplicate case labels, so none of
-                    // CPU, RAM, NET or DISK is zero here, and this branch covers an InfoType left
-                    // at its default.
-                    case default(SystemInfoHelper.SystemInfoType):
+                    case SystemInfoHelper.SystemInfoType.None:
                         {
                             /// Update background source
                             Background_Cover.Source = (BitmapImage)this.FindResource("Background_Small");
