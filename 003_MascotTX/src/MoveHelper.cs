@@ -126,8 +126,8 @@ namespace Mascot_TX
                     #region 開始計算更新後的視窗座標
                     // Left and Top are the per-tick offset, the same vector that GenRandomTarget
                     // multiplies by a step count. Here they are multiplied by Scale.
-                    double new_X = currentMoveParameters.Left * MainWindowViewModel.MainWindowViewModelHelper.Scale;
-                    double new_Y = currentMoveParameters.Top * MainWindowViewModel.MainWindowViewModelHelper.Scale;
+                    double offset_X = currentMoveParameters.Left * MainWindowViewModel.MainWindowViewModelHelper.Scale;
+                    double offset_Y = currentMoveParameters.Top * MainWindowViewModel.MainWindowViewModelHelper.Scale;
                     // A zero size means no override. Only the two run actions pass one: width
                     // CollisionValue_HitTheWall_Width × Scale, height 0.
                     Size OverrideSize = new Size(0, 0);
@@ -140,11 +140,11 @@ namespace Mascot_TX
                     // currentMoveParameters, which carry the target point.
                     if (currentMoveType == MoveType.PressDirectionKey || currentMoveType == MoveType.Test)
                     {
-                        newWindowPostion = WindowHelper.CalculateNewPosition(new_X, new_Y, OverrideSize, MainWindow.tempWindow, MainWindowViewModel.currentScreen, null);
+                        newWindowPostion = WindowHelper.CalculateNewPosition(offset_X, offset_Y, OverrideSize, MainWindow.tempWindow, MainWindowViewModel.currentScreen, null);
                     }
                     else if (currentMoveType == MoveType.WalkAround)
                     {
-                        newWindowPostion = WindowHelper.CalculateNewPosition(new_X, new_Y, OverrideSize, MainWindow.tempWindow, MainWindowViewModel.currentScreen, currentMoveParameters);
+                        newWindowPostion = WindowHelper.CalculateNewPosition(offset_X, offset_Y, OverrideSize, MainWindow.tempWindow, MainWindowViewModel.currentScreen, currentMoveParameters);
                     }
                     // The new position is written before any edge reaction. GetTarget and
                     // GetFiltered_WalkAroundList read Windows_Left and Windows_Top, so a new
@@ -503,7 +503,7 @@ namespace Mascot_TX
                 // A direction is kept only if the window is farther than this distance from each
                 // edge it heads for; diagonals need both edges. Example: a shorter side of 1080 at
                 // ratio 0.1 gives 108. A window 50 from the left then loses Left, LU and LD.
-                double maxDistanceShortSide = CalDistance_min(Parameter.WalkAround_minDistance_Ratio);
+                double minDistance = CalDistance_min(Parameter.WalkAround_minDistance_Ratio);
                 Rect AnimationRange = new Rect(MainWindowViewModel.MainWindowViewModelHelper.Windows_Left, MainWindowViewModel.MainWindowViewModelHelper.Windows_Top,
                     MainWindowViewModel.MainWindowViewModelHelper.Windows_Width, MainWindowViewModel.MainWindowViewModelHelper.Windows_Height);
 
@@ -512,14 +512,14 @@ namespace Mascot_TX
                 double disRight = Math.Abs(Screen.Right - AnimationRange.Right);
                 double disDown = Math.Abs(Screen.Bottom - AnimationRange.Bottom);
                 double disLeft = Math.Abs(AnimationRange.Left - Screen.Left);
-                if (disUp > maxDistanceShortSide) tempFilteredList.Add(AnimationTag_Action.WalkAround_Up);
-                if (disUp > maxDistanceShortSide && disRight > maxDistanceShortSide) tempFilteredList.Add(AnimationTag_Action.WalkAround_RU);
-                if (disRight > maxDistanceShortSide) tempFilteredList.Add(AnimationTag_Action.WalkAround_Right);
-                if (disRight > maxDistanceShortSide && disDown > maxDistanceShortSide) tempFilteredList.Add(AnimationTag_Action.WalkAround_RD);
-                if (disDown > maxDistanceShortSide) tempFilteredList.Add(AnimationTag_Action.WalkAround_Down);
-                if (disLeft > maxDistanceShortSide && disDown > maxDistanceShortSide) tempFilteredList.Add(AnimationTag_Action.WalkAround_LD);
-                if (disLeft > maxDistanceShortSide) tempFilteredList.Add(AnimationTag_Action.WalkAround_Left);
-                if (disLeft > maxDistanceShortSide && disUp > maxDistanceShortSide) tempFilteredList.Add(AnimationTag_Action.WalkAround_LU);
+                if (disUp > minDistance) tempFilteredList.Add(AnimationTag_Action.WalkAround_Up);
+                if (disUp > minDistance && disRight > minDistance) tempFilteredList.Add(AnimationTag_Action.WalkAround_RU);
+                if (disRight > minDistance) tempFilteredList.Add(AnimationTag_Action.WalkAround_Right);
+                if (disRight > minDistance && disDown > minDistance) tempFilteredList.Add(AnimationTag_Action.WalkAround_RD);
+                if (disDown > minDistance) tempFilteredList.Add(AnimationTag_Action.WalkAround_Down);
+                if (disLeft > minDistance && disDown > minDistance) tempFilteredList.Add(AnimationTag_Action.WalkAround_LD);
+                if (disLeft > minDistance) tempFilteredList.Add(AnimationTag_Action.WalkAround_Left);
+                if (disLeft > minDistance && disUp > minDistance) tempFilteredList.Add(AnimationTag_Action.WalkAround_LU);
                 if (tempFilteredList.Count != 0)
                 {
                     filteredList = tempFilteredList;
