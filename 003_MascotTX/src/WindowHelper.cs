@@ -49,11 +49,11 @@ namespace Mascot_TX
                 if (IntPtr.Size == 4)
                 {
                     // use SetWindowLong
-                    Int32 tmp0 = WinApiHelper.IntSetWindowLong(hWnd, nIndex, IntPtrToInt32(dwNewLong));
+                    Int32 tempResult = WinApiHelper.IntSetWindowLong(hWnd, nIndex, IntPtrToInt32(dwNewLong));
                     // The last error is read right after the call, before any other call can
                     // overwrite it.
                     error = Marshal.GetLastWin32Error();
-                    result = new IntPtr(tmp0);
+                    result = new IntPtr(tempResult);
                 }
                 else
                 {
