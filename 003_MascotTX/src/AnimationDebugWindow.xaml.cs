@@ -110,13 +110,13 @@ namespace Mascot_TX
                 {
                     if (listbox.Name == AnimationListBox.Name)
                     {
-                        int animation_layer = 0;
+                        int hour = 0;
                         try
                         {
-                            // Wraps the hour into the layer range, e.g. 25 gives 1. A negative
+                            // Wraps the hour into a day, e.g. 25 gives 1. A negative
                             // entry stays negative, since -1 % 24 is -1. Text that fails to parse
                             // is logged and leaves 0.
-                            animation_layer = int.Parse(Hour_TextBox.Text) % 24;
+                            hour = int.Parse(Hour_TextBox.Text) % 24;
                         }
                         catch (Exception err)
                         {
@@ -145,7 +145,7 @@ namespace Mascot_TX
                         EventParameter eventPar = new EventParameter
                         {
                             Repeat_Count = repeat,
-                            AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, ac, animation_layer)
+                            AnimationGroupParameter = new AnimationGroup(AnimationLayer.Character, ac, hour)
                         };
                         MainWindowViewModelHelper.AnimationHandler_Character.UpdateAnimationImmediately(eventPar, false);
                     }

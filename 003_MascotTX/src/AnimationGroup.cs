@@ -99,13 +99,13 @@ namespace Mascot_TX
         }
         public override bool Equals(object obj)
         {
-            var anotherPerson = obj as AnimationGroup;
-            return anotherPerson != null &&
-                anotherPerson.Layer == this.Layer &&
-                anotherPerson.Background == this.Background &&
-                anotherPerson.Character_Action == this.Character_Action &&
-                anotherPerson.Foreground == this.Foreground &&
-                anotherPerson.Time == this.Time;
+            var anotherGroup = obj as AnimationGroup;
+            return anotherGroup != null &&
+                anotherGroup.Layer == this.Layer &&
+                anotherGroup.Background == this.Background &&
+                anotherGroup.Character_Action == this.Character_Action &&
+                anotherGroup.Foreground == this.Foreground &&
+                anotherGroup.Time == this.Time;
         }
     }
 }

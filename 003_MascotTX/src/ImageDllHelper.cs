@@ -116,9 +116,9 @@ namespace Mascot_TX
                 // The out pointer is taken as a GCHandle. Its target must be a Dictionary<String,
                 // Object>, otherwise images becomes null. Freeing the handle afterwards is fine
                 // because images still references the dictionary.
-                GCHandle nativeFunctionPointer = (GCHandle)_images;
-                images = nativeFunctionPointer.Target as Dictionary<String, Object>;
-                nativeFunctionPointer.Free();
+                GCHandle imagesHandle = (GCHandle)_images;
+                images = imagesHandle.Target as Dictionary<String, Object>;
+                imagesHandle.Free();
                 FreeDll(DllHandle);
             }
             catch (Exception ex)

@@ -15,11 +15,11 @@ namespace Mascot_TX
         {
             // The original image is returned if a cast throws; a first value that is not yet a
             // bitmap gives null.
-            var BitmapSource = values[0] as BitmapSource;
+            var ResultImage = values[0] as BitmapSource;
 
             try
             {
-                var BitmapImage = (BitmapSource)values[0];
+                var SourceImage = (BitmapSource)values[0];
                 var ImageScale = (double)values[1];
                 var AnimationCombinedData = (Animation_CombinedData)values[2];
 
@@ -29,14 +29,14 @@ namespace Mascot_TX
                     Width = (int)(AnimationCombinedData.Animation_Parameter.MaxSize_W * ImageScale)
                 };
 
-                BitmapSource = ImageHelper.BitmapSource2BitmapImage(BitmapImage, size);
+                ResultImage = ImageHelper.BitmapSource2BitmapImage(SourceImage, size);
             }
             catch (Exception ex)
             {
                 Mascot_TX.Logger.WriteLog(1, "Error : {0}", ex.ToString());
             }
 
-            return BitmapSource;
+            return ResultImage;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
