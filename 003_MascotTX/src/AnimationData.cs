@@ -293,7 +293,7 @@ namespace Mascot_TX
             {
                 // After a failure Repeat_Count stays 0, but every field set above this block keeps
                 // its value.
-                Logger.WriteLog(1, "Error : {0}", e.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
             }
         }
 
