@@ -105,7 +105,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
 
@@ -375,11 +375,11 @@ namespace Mascot_TX
                 string methodName = Logger.GetPreviousLevelName("Method");
                 if (_CurrentAnimationType == newAnimationType)
                 {
-                    Logger.WriteLog(8, "({0}) The same animation type : {1}", methodName, _CurrentAnimationType);
+                    Logger.WriteLog(LogType.TRACE_LOG, "({0}) The same animation type : {1}", methodName, _CurrentAnimationType);
                 }
                 else
                 {
-                    Logger.WriteLog(4, "({0}) Change the animation type : {1} => {2}", methodName, _CurrentAnimationType, newAnimationType);
+                    Logger.WriteLog(LogType.INFO_LOG, "({0}) Change the animation type : {1} => {2}", methodName, _CurrentAnimationType, newAnimationType);
                     _CurrentAnimationType = newAnimationType;
                 }
                 // WalkAround stops the random posture-change timer and the other postures restart
