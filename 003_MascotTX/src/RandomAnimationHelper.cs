@@ -273,8 +273,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                // Falls back to the same 5 minutes as changeAnimationInterval_Default.
-                changeAnimationInterval = 5;
+                changeAnimationInterval = changeAnimationInterval_Default;
                 Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
         }
