@@ -427,12 +427,11 @@ namespace Mascot_TX
                     allWeights += item.Weights;
                 }
 
-                // Local draw, not the instance field of the same name.
-                int randomMax = MathExtension.GetRandomValue(1, allWeights);
+                int randomValue = MathExtension.GetRandomValue(1, allWeights);
                 foreach (DialogContentItem item in list)
                 {
-                    randomMax -= item.Weights;
-                    if (randomMax < 0)
+                    randomValue -= item.Weights;
+                    if (randomValue < 0)
                     {
                         result = item;
                         break;
