@@ -290,19 +290,19 @@ namespace Mascot_TX
                 // Reduces the 0–99 pick to a valid screen index. For example, 57 with two screens
                 // gives 1.
                 int randomValue = Enumerable.Range(0, 100).OrderBy(n => n * n * (new Random()).Next()).First() % System.Windows.Forms.Screen.AllScreens.Count();
-                var previous_Screen = System.Windows.Forms.Screen.AllScreens[randomValue];
+                var random_Screen = System.Windows.Forms.Screen.AllScreens[randomValue];
                 System.Drawing.Point point = new System.Drawing.Point((int)MainWindow.tempWindow.Left, (int)MainWindow.tempWindow.Top);
                 System.Drawing.Size windowSize = new System.Drawing.Size((int)MainWindow.tempWindow.Width, (int)MainWindow.tempWindow.Height);
                 Rectangle windowRectangle = new Rectangle(point, windowSize);
 
                 // Random_Position receives the DPI scale of the screen the window was on before
                 // the jump.
-                System.Drawing.Point random_position = Random_Position(previous_Screen, windowRectangle, MainWindowViewModel.currentScreen.mDpiScale);
+                System.Drawing.Point random_position = Random_Position(random_Screen, windowRectangle, MainWindowViewModel.currentScreen.mDpiScale);
                 MainWindowViewModel.MainWindowViewModelHelper.Windows_Left = random_position.X;
                 MainWindowViewModel.MainWindowViewModelHelper.Windows_Top = random_position.Y;
                 // The current screen is switched only after the new position is set. The DPI is
                 // then read again from the window instead of being kept from the old screen.
-                MainWindowViewModel.currentScreen.screen = previous_Screen;
+                MainWindowViewModel.currentScreen.screen = random_Screen;
                 MainWindowViewModel.currentScreen.mDpiScale = System.Windows.Media.VisualTreeHelper.GetDpi(MainWindow.tempWindow);
                 #endregion
                 UpdateAnimationImmediately(Parameter.EventAnimation_Start);
