@@ -110,7 +110,7 @@ namespace Mascot_TX
         /// The backing defaults equal the DialogBlock_Default_* constants; the bindings read these
         /// values straight away.
         /// </summary>
-        private double _DialogBlock_MaxWidth = 356d;
+        private double _DialogBlock_MaxWidth = DialogBlock_Default_MaxWidth;
 
         public double DialogBlock_MaxWidth
         {
@@ -122,7 +122,7 @@ namespace Mascot_TX
             }
         }
 
-        private double _DialogBlock_minWidth = 176d;
+        private double _DialogBlock_minWidth = DialogBlock_Default_minWidth;
 
         public double DialogBlock_minWidth
         {
@@ -134,7 +134,7 @@ namespace Mascot_TX
             }
         }
 
-        private double _DialogBlock_MaxHeight = 472d;
+        private double _DialogBlock_MaxHeight = DialogBlock_Default_MaxHeight;
 
         public double DialogBlock_MaxHeight
         {
@@ -146,7 +146,7 @@ namespace Mascot_TX
             }
         }
 
-        private double _DialogBlock_minHeight = 92d;
+        private double _DialogBlock_minHeight = DialogBlock_Default_minHeight;
 
         public double DialogBlock_minHeight
         {
@@ -158,7 +158,7 @@ namespace Mascot_TX
             }
         }
 
-        private double _DialogBlock_StrokeThickness = 8d;
+        private double _DialogBlock_StrokeThickness = DialogBlock_Default_StrokeThickness;
 
         public double DialogBlock_StrokeThickness
         {
@@ -185,8 +185,8 @@ namespace Mascot_TX
         /// <summary>
         /// Hold the unscaled thresholds until UpdateScale overwrites them.
         /// </summary>
-        private double DialogBackground_Level1 = 144d;
-        private double DialogBackground_Level2 = 270d;
+        private double DialogBackground_Level1 = DialogBackground_Default_Level1;
+        private double DialogBackground_Level2 = DialogBackground_Default_Level2;
 
         #endregion Property
 
