@@ -48,7 +48,7 @@ namespace Mascot_TX
             }
             catch (Exception ex)
             {
-                Mascot_TX.Logger.WriteLog(1, "Error : {0}", ex.ToString());
+                Mascot_TX.Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", ex.ToString());
             }
 
             return outputValue;
