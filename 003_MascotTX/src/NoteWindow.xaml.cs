@@ -27,7 +27,7 @@ namespace Mascot_TX {
 					FontSize_ComboBox.Items.Add(item);
 				}
 			} catch(Exception e) {
-				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]{ e.ToString() });
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", e.ToString());
 			}
 		}
 
@@ -76,7 +76,7 @@ namespace Mascot_TX {
 
 				}
 			} catch(Exception er) {
-				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]{ er.ToString() });
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", er.ToString());
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace Mascot_TX {
 					e.CancelCommand();
 				}
 			} catch(Exception er) {
-				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]{ er.ToString() });
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", er.ToString());
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace Mascot_TX {
 					tr.ApplyPropertyValue(TextElement.FontSizeProperty, selectedItem);
 				}
 			} catch(Exception er) {
-				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]{ er.ToString() });
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", er.ToString());
 			}
 		}
 
@@ -132,7 +132,7 @@ namespace Mascot_TX {
 					}
 				}
 			} catch(Exception er) {
-				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]{ er.ToString() });
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", er.ToString());
 			}
 		}
 
@@ -141,7 +141,7 @@ namespace Mascot_TX {
 				BrushConverter bc = new BrushConverter();
 				mainRTB.Selection.ApplyPropertyValue(TextElement.ForegroundProperty, bc.ConvertFromString(color));
 			} catch(Exception er) {
-				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]{ er.ToString() });
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", er.ToString());
 			}
 		}
 
@@ -161,7 +161,7 @@ namespace Mascot_TX {
 				}
 				selection.ApplyPropertyValue(Inline.TextDecorationsProperty, textDecos);
 			} catch(Exception er) {
-				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]{ er.ToString() });
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", er.ToString());
 			}
 		}
 
@@ -200,7 +200,7 @@ namespace Mascot_TX {
 					}
 				}
 			} catch(Exception er) {
-				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]{ er.ToString() });
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", er.ToString());
 			}
 		}
 
@@ -212,7 +212,7 @@ namespace Mascot_TX {
 				tr.Save(fs, DataFormats.Xaml);
 				fs.Close();
 			} catch(Exception er) {
-				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]{ er.ToString() });
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", er.ToString());
 			}
 		}
 
@@ -226,7 +226,7 @@ namespace Mascot_TX {
 					}
 				}
 			} catch(Exception er) {
-				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]{ er.ToString() });
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", er.ToString());
 			}
 		}
 	}

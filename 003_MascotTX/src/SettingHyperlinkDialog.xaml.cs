@@ -30,7 +30,7 @@ namespace Mascot_TX {
 					this.Hide();
 				}
 			} catch(Exception er) {
-				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", new object[]{ er.ToString() });
+				Logger.WriteLog(LogType.ERROR_LOG, "Error : {0}", er.ToString());
 			}
 		}
 
