@@ -198,7 +198,7 @@ namespace Mascot_TX
                         if (tempData != null)
                         {
                             // 更新動畫選擇下拉式選單
-                            var action = ComboBox_AnimationList.Items.OfType<string>().FirstOrDefault(p => p.ToString() == tempData.Action.ToString());
+                            var action = ComboBox_AnimationList.Items.OfType<string>().FirstOrDefault(p => p == tempData.Action.ToString());
                             // When the animation changes, its SelectionChanged resets the play
                             // count and clears every caption range. The play count and the
                             // captions must therefore be restored after it, in that order.
@@ -450,8 +450,8 @@ namespace Mascot_TX
                     // chosen one, counted in 42 ms frames, plus one. With 42 ms images, start
                     // image 5 sums images 1..4 = 168 ms, so it shows frame 5. Image 1 passes
                     // bounds 0 and 0, which return zero, so it shows frame 1.
-                    int startIndex = GetTotalFrames((int)GetAnimationDelay(this.CurrentAnimationFrameList, 0, (int)textContentBlockGroup.ComboBox_FrameStart.SelectedItem - 1)) + 1;
-                    int endIndex = GetTotalFrames((int)GetAnimationDelay(this.CurrentAnimationFrameList, 0, (int)textContentBlockGroup.ComboBox_FrameEnd.SelectedItem - 1)) + 1;
+                    int startIndex = GetTotalFrames(GetAnimationDelay(this.CurrentAnimationFrameList, 0, (int)textContentBlockGroup.ComboBox_FrameStart.SelectedItem - 1)) + 1;
+                    int endIndex = GetTotalFrames(GetAnimationDelay(this.CurrentAnimationFrameList, 0, (int)textContentBlockGroup.ComboBox_FrameEnd.SelectedItem - 1)) + 1;
                     textContentBlockGroup.TextBlock_Comment.Text = string.Format("第{0}幀~第{1}幀 (總共{2}秒)", startIndex, endIndex, totalSec);
                 }
                 else
