@@ -104,32 +104,32 @@ namespace Mascot_TX
                     // which the outer catch logs.
                     var bitmapDic = (Dictionary<string, Bitmap>)bitmaps;
                     var str = (string)config;
-                    Animation_Data_Json Get_Animation_Data_Json = Newtonsoft.Json.JsonConvert.DeserializeObject<Animation_Data_Json>(str);
+                    Animation_Data_Json animationDataJson = Newtonsoft.Json.JsonConvert.DeserializeObject<Animation_Data_Json>(str);
 
-                    list.Animation_Parameter.MaxSize_H = Get_Animation_Data_Json.MaxSize_H;
-                    list.Animation_Parameter.MaxSize_W = Get_Animation_Data_Json.MaxSize_W;
-                    list.Animation_Parameter.Repeat_Offset_X = Get_Animation_Data_Json.Repeat_Offset_X;
-                    list.Animation_Parameter.Repeat_Offset_Y = Get_Animation_Data_Json.Repeat_Offset_Y;
-                    list.Animation_Parameter.Layer = Get_Animation_Data_Json.Layer;
+                    list.Animation_Parameter.MaxSize_H = animationDataJson.MaxSize_H;
+                    list.Animation_Parameter.MaxSize_W = animationDataJson.MaxSize_W;
+                    list.Animation_Parameter.Repeat_Offset_X = animationDataJson.Repeat_Offset_X;
+                    list.Animation_Parameter.Repeat_Offset_Y = animationDataJson.Repeat_Offset_Y;
+                    list.Animation_Parameter.Layer = animationDataJson.Layer;
 
-                    foreach (var eg_ in Get_Animation_Data_Json.Frames)
+                    foreach (var frameJson in animationDataJson.Frames)
                     {
                         AnimationFrame NewFrame = new AnimationFrame();
                         // A frame with a blank Image name is still added with its position and
                         // delay, so it holds the timing without showing a picture.
-                        if (!String.IsNullOrWhiteSpace(eg_.Image))
+                        if (!String.IsNullOrWhiteSpace(frameJson.Image))
                         {
                             // A name missing from the package is logged, but the frame is still
                             // added without an image so later frames keep their order and timing.
-                            if (bitmapDic.ContainsKey(eg_.Image))
+                            if (bitmapDic.ContainsKey(frameJson.Image))
                             {
-                                NewFrame.ImageSource = ImageHelper.BitmapToImageSource(bitmapDic[eg_.Image]);
+                                NewFrame.ImageSource = ImageHelper.BitmapToImageSource(bitmapDic[frameJson.Image]);
                             }
                             else
                             {
                                 Logger.log_error(string.Format("Error : The {0} did not exist the key : {1}."
                                     , AnimationGroup.GetAnimationPath(AnimationKey, ImageType.dll, Base_path, ""),
-                                    eg_.Image),
+                                    frameJson.Image),
                                     0,
                                     MethodInfo.GetCurrentMethod());
                             }
@@ -139,9 +139,9 @@ namespace Mascot_TX
                             NewFrame.ImagePath = "";
                         }
 
-                        NewFrame.Window_X = eg_.X;
-                        NewFrame.Window_Y = eg_.Y;
-                        NewFrame.Delay = eg_.Delay;
+                        NewFrame.Window_X = frameJson.X;
+                        NewFrame.Window_Y = frameJson.Y;
+                        NewFrame.Delay = frameJson.Delay;
                         list.Frames.Add(NewFrame);
                     }
                 }
@@ -152,21 +152,21 @@ namespace Mascot_TX
                     // throws and the outer catch leaves the list empty.
                     string JsonPath = Path.Combine(AnimationGroup.GetAnimationPath(AnimationKey, ImageType.image, Base_path, ""), "Config.json");
                     string text = File.ReadAllText(JsonPath);
-                    Animation_Data_Json Get_Animation_Data_Json = Newtonsoft.Json.JsonConvert.DeserializeObject<Animation_Data_Json>(text);
+                    Animation_Data_Json animationDataJson = Newtonsoft.Json.JsonConvert.DeserializeObject<Animation_Data_Json>(text);
 
-                    list.Animation_Parameter.MaxSize_H = Get_Animation_Data_Json.MaxSize_H;
-                    list.Animation_Parameter.MaxSize_W = Get_Animation_Data_Json.MaxSize_W;
-                    list.Animation_Parameter.Repeat_Offset_X = Get_Animation_Data_Json.Repeat_Offset_X;
-                    list.Animation_Parameter.Repeat_Offset_Y = Get_Animation_Data_Json.Repeat_Offset_Y;
-                    list.Animation_Parameter.Layer = Get_Animation_Data_Json.Layer;
+                    list.Animation_Parameter.MaxSize_H = animationDataJson.MaxSize_H;
+                    list.Animation_Parameter.MaxSize_W = animationDataJson.MaxSize_W;
+                    list.Animation_Parameter.Repeat_Offset_X = animationDataJson.Repeat_Offset_X;
+                    list.Animation_Parameter.Repeat_Offset_Y = animationDataJson.Repeat_Offset_Y;
+                    list.Animation_Parameter.Layer = animationDataJson.Layer;
 
-                    foreach (var eg_ in Get_Animation_Data_Json.Frames)
+                    foreach (var frameJson in animationDataJson.Frames)
                     {
                         AnimationFrame NewFrame = new AnimationFrame();
-                        if (!String.IsNullOrWhiteSpace(eg_.Image))
+                        if (!String.IsNullOrWhiteSpace(frameJson.Image))
                         {
                             string imagePath = "";
-                            imagePath = Path.Combine(AnimationImagePath, eg_.Image);
+                            imagePath = Path.Combine(AnimationImagePath, frameJson.Image);
                             // As with packages, a missing image file only drops the picture; the
                             // frame itself is kept.
                             if (File.Exists(imagePath))
@@ -175,16 +175,16 @@ namespace Mascot_TX
                             }
                             else
                             {
-                                Logger.log_error("Image not exist : " + eg_.Image, 0, MethodInfo.GetCurrentMethod());
+                                Logger.log_error("Image not exist : " + frameJson.Image, 0, MethodInfo.GetCurrentMethod());
                             }
                         }
                         else
                         {
                             NewFrame.ImagePath = "";
                         }
-                        NewFrame.Window_X = eg_.X;
-                        NewFrame.Window_Y = eg_.Y;
-                        NewFrame.Delay = eg_.Delay;
+                        NewFrame.Window_X = frameJson.X;
+                        NewFrame.Window_Y = frameJson.Y;
+                        NewFrame.Delay = frameJson.Delay;
                         list.Frames.Add(NewFrame);
                     }
                 }
@@ -413,18 +413,18 @@ namespace Mascot_TX
                 {
                     using (StreamReader reader = new StreamReader(memStm))
                     {
-                        Animation_Data_Json Get_Animation_Data_Json = Newtonsoft.Json.JsonConvert.DeserializeObject<Animation_Data_Json>(reader.ReadToEnd());
+                        Animation_Data_Json animationDataJson = Newtonsoft.Json.JsonConvert.DeserializeObject<Animation_Data_Json>(reader.ReadToEnd());
 
-                        list.Animation_Parameter.MaxSize_H = Get_Animation_Data_Json.MaxSize_H;
-                        list.Animation_Parameter.MaxSize_W = Get_Animation_Data_Json.MaxSize_W;
-                        list.Animation_Parameter.Repeat_Offset_X = Get_Animation_Data_Json.Repeat_Offset_X;
-                        list.Animation_Parameter.Repeat_Offset_Y = Get_Animation_Data_Json.Repeat_Offset_Y;
-                        list.Animation_Parameter.Layer = Get_Animation_Data_Json.Layer;
+                        list.Animation_Parameter.MaxSize_H = animationDataJson.MaxSize_H;
+                        list.Animation_Parameter.MaxSize_W = animationDataJson.MaxSize_W;
+                        list.Animation_Parameter.Repeat_Offset_X = animationDataJson.Repeat_Offset_X;
+                        list.Animation_Parameter.Repeat_Offset_Y = animationDataJson.Repeat_Offset_Y;
+                        list.Animation_Parameter.Layer = animationDataJson.Layer;
 
-                        foreach (var eg_ in Get_Animation_Data_Json.Frames)
+                        foreach (var frameJson in animationDataJson.Frames)
                         {
                             AnimationFrame NewFrame = new AnimationFrame();
-                            if (!String.IsNullOrWhiteSpace(eg_.Image))
+                            if (!String.IsNullOrWhiteSpace(frameJson.Image))
                             {
                                 // The frame's own Image name is not used; every non-blank frame
                                 // shows the same picture. The PNG must be built into the assembly
@@ -437,9 +437,9 @@ namespace Mascot_TX
                                 NewFrame.ImagePath = "";
                             }
 
-                            NewFrame.Window_X = eg_.X;
-                            NewFrame.Window_Y = eg_.Y;
-                            NewFrame.Delay = eg_.Delay;
+                            NewFrame.Window_X = frameJson.X;
+                            NewFrame.Window_Y = frameJson.Y;
+                            NewFrame.Delay = frameJson.Delay;
                             list.Frames.Add(NewFrame);
                         }
                     }
@@ -612,15 +612,15 @@ namespace Mascot_TX
                 {
                     using (StreamReader reader = new StreamReader(memStm))
                     {
-                        Animation_Data_Json Get_Animation_Data_Json = Newtonsoft.Json.JsonConvert.DeserializeObject<Animation_Data_Json>(reader.ReadToEnd());
+                        Animation_Data_Json animationDataJson = Newtonsoft.Json.JsonConvert.DeserializeObject<Animation_Data_Json>(reader.ReadToEnd());
 
-                        list.Animation_Parameter.MaxSize_H = Get_Animation_Data_Json.MaxSize_H;
-                        list.Animation_Parameter.MaxSize_W = Get_Animation_Data_Json.MaxSize_W;
-                        list.Animation_Parameter.Repeat_Offset_X = Get_Animation_Data_Json.Repeat_Offset_X;
-                        list.Animation_Parameter.Repeat_Offset_Y = Get_Animation_Data_Json.Repeat_Offset_Y;
-                        list.Animation_Parameter.Layer = Get_Animation_Data_Json.Layer;
+                        list.Animation_Parameter.MaxSize_H = animationDataJson.MaxSize_H;
+                        list.Animation_Parameter.MaxSize_W = animationDataJson.MaxSize_W;
+                        list.Animation_Parameter.Repeat_Offset_X = animationDataJson.Repeat_Offset_X;
+                        list.Animation_Parameter.Repeat_Offset_Y = animationDataJson.Repeat_Offset_Y;
+                        list.Animation_Parameter.Layer = animationDataJson.Layer;
 
-                        foreach (var eg_ in Get_Animation_Data_Json.Frames)
+                        foreach (var frameJson in animationDataJson.Frames)
                         {
                             AnimationFrame NewFrame = new AnimationFrame();
                             string Master_Path = Path.Combine(AppInfo.BaseDir, AppInfo.FolderName_StaticImage, parameter);
@@ -633,9 +633,9 @@ namespace Mascot_TX
                                 NewFrame.ImagePath = "";
                             }
 
-                            NewFrame.Window_X = eg_.X;
-                            NewFrame.Window_Y = eg_.Y;
-                            NewFrame.Delay = eg_.Delay;
+                            NewFrame.Window_X = frameJson.X;
+                            NewFrame.Window_Y = frameJson.Y;
+                            NewFrame.Delay = frameJson.Delay;
                             list.Frames.Add(NewFrame);
                         }
                     }

@@ -28,10 +28,10 @@ namespace Mascot_TX
             {
                 if (!isDebugModeEnable.HasValue)
                 {
-                    object key = Get(AppInfo.ProgramRegSubKey, RegistryHive.LocalMachine, "Debug");
-                    if (key != null)
+                    object value = Get(AppInfo.ProgramRegSubKey, RegistryHive.LocalMachine, "Debug");
+                    if (value != null)
                     {
-                        isDebugModeEnable = string.Compare((string)key, "On", true) == 0;
+                        isDebugModeEnable = string.Compare((string)value, "On", true) == 0;
                     }
                     else
                     {
@@ -95,9 +95,9 @@ namespace Mascot_TX
                     {
                         if (reg_subKey == null)
                         {
-                            using (RegistryKey reg_Subkey = reg_base.CreateSubKey(path))
+                            using (RegistryKey reg_newSubKey = reg_base.CreateSubKey(path))
                             {
-                                reg_Subkey.SetValue(name, value, RegistryValueKind.String);
+                                reg_newSubKey.SetValue(name, value, RegistryValueKind.String);
                             }
                         }
                         else
