@@ -319,7 +319,7 @@ namespace Mascot_TX
                         // fail this test and become 0.55.
                         if (!(tempAppConfig.appScale > 0.0 && tempAppConfig.appScale <= 1))
                         {
-                            tempAppConfig.appScale = 0.55;
+                            tempAppConfig.appScale = AppInfo.DefaultScale;
                         }
                         mwvmTemp.Scale = tempAppConfig.appScale;
                         mwvmTemp.isTopmost = tempAppConfig.isTopMost;
@@ -374,7 +374,7 @@ namespace Mascot_TX
                 if (useDefaultConfig)
                 {
                     MainWindowViewModel.AppConfig tempAppConfig = MainWindowViewModel.MainWindowViewModelHelper.appConfig;
-                    tempAppConfig.appScale = 0.55;
+                    tempAppConfig.appScale = AppInfo.DefaultScale;
                     tempAppConfig.windowLeft = AppInfo.DefaultLocation_Left;
                     tempAppConfig.windowTop = AppInfo.DefaultLocation_Top;
                     tempAppConfig.mDpiScale = dpiScale;
