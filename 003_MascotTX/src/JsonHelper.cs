@@ -165,8 +165,7 @@ namespace Mascot_TX
                         AnimationFrame NewFrame = new AnimationFrame();
                         if (!String.IsNullOrWhiteSpace(frameJson.Image))
                         {
-                            string imagePath = "";
-                            imagePath = Path.Combine(AnimationImagePath, frameJson.Image);
+                            string imagePath = Path.Combine(AnimationImagePath, frameJson.Image);
                             // As with packages, a missing image file only drops the picture; the
                             // frame itself is kept.
                             if (File.Exists(imagePath))
