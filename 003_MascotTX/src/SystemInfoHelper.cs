@@ -71,7 +71,7 @@ namespace Mascot_TX
                     cpuCounterInfo.Dispose();
                 foreach (DiskCounter item in diskCounters)
                 {
-                    item.Counter_Read.Dispose();
+                    item.diskCounter_Read.Dispose();
                     item.diskCounter_Write.Dispose();
                     item.diskCounter_DiskTime.Dispose();
                 }
@@ -168,7 +168,7 @@ namespace Mascot_TX
                     DiskUsage diskUsage = new DiskUsage()
                     {
                         Name = item.InstanceName.Substring(item.InstanceName.LastIndexOf(' ') + 1),
-                        Read = Math.Round(item.Counter_Read.NextValue() / 1024),
+                        Read = Math.Round(item.diskCounter_Read.NextValue() / 1024),
                         Write = Math.Round(item.diskCounter_Write.NextValue() / 1024),
                         DiskTime = item.diskCounter_DiskTime.NextValue()
                     };
@@ -202,7 +202,7 @@ namespace Mascot_TX
                         DiskCounter item = new DiskCounter
                         {
                             InstanceName = Name,
-                            Counter_Read = new PerformanceCounter("PhysicalDisk", "Disk Read Bytes/Sec", Name),
+                            diskCounter_Read = new PerformanceCounter("PhysicalDisk", "Disk Read Bytes/Sec", Name),
                             diskCounter_Write = new PerformanceCounter("PhysicalDisk", "Disk Write Bytes/Sec", Name),
                             diskCounter_DiskTime = new PerformanceCounter("PhysicalDisk", "% Disk Time", Name),
                         };
@@ -440,7 +440,7 @@ namespace Mascot_TX
         public class DiskCounter
         {
             public string InstanceName;
-            public PerformanceCounter Counter_Read;
+            public PerformanceCounter diskCounter_Read;
             public PerformanceCounter diskCounter_Write;
             public PerformanceCounter diskCounter_DiskTime;
         }
