@@ -18,7 +18,7 @@ namespace Mascot_TX
         #region Edit Dependency Setting
         /// <summary>
         /// Registered without metadata, so the value is TimeSpan.Zero (shown as 00:00) until it is
-        /// bound. Bindings use the registered name "AnimationNumberValue".
+        /// bound. Bindings use the registered name "AlarmNumberValue".
         /// </summary>
         public static DependencyProperty AlarmNumberValueProperty =
             DependencyProperty.Register("AlarmNumberValue", typeof(TimeSpan), typeof(AlarmNumberUserControl));

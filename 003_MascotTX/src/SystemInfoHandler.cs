@@ -185,7 +185,7 @@ namespace Mascot_TX
         /// </summary>
         public bool MenuItemClicked(SystemInfoHelper.SystemInfoType infoType, bool isChecked, MainWindowViewModel.AppConfig appConfig, bool isShowWindow)
         {
-            // Returns false only for the NULL type or an exception. Unchecking a type that has no
+            // Returns false only for the None type or an exception. Unchecking a type that has no
             // window still returns true.
             bool result = true;
             try
