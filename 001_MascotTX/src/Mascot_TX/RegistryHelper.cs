@@ -20,10 +20,10 @@ namespace Mascot_TX
                 // false, and "On" matches in any letter case.
                 if (isDebugModeEnable == null)
                 {
-                    var v = RegistryHelper.Get(AppInfo.ProgramRegSubKey, RegistryHive.LocalMachine, "Debug");
-                    if (v != null)
+                    var value = RegistryHelper.Get(AppInfo.ProgramRegSubKey, RegistryHive.LocalMachine, "Debug");
+                    if (value != null)
                     {
-                        isDebugModeEnable = String.Compare((string)v, "On", true) == 0;
+                        isDebugModeEnable = String.Compare((string)value, "On", true) == 0;
                     }
                     else
                     {
@@ -43,10 +43,10 @@ namespace Mascot_TX
                 // value named "Debug".
                 if (isDiagnosisModeEnable == null)
                 {
-                    var v = RegistryHelper.Get(AppInfo.DiagnosisRegSubKey, RegistryHive.LocalMachine, "Debug");
-                    if (v != null)
+                    var value = RegistryHelper.Get(AppInfo.DiagnosisRegSubKey, RegistryHive.LocalMachine, "Debug");
+                    if (value != null)
                     {
-                        isDiagnosisModeEnable = String.Compare((string)v, "On", true) == 0;
+                        isDiagnosisModeEnable = String.Compare((string)value, "On", true) == 0;
                     }
                     else
                     {
